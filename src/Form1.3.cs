@@ -106,11 +106,12 @@ namespace Программатор_ГМ2 {
         /// </summary>
         private void splitContainer1_SplitterMoved(object sender, SplitterEventArgs e) {
             SplitContainer sp = (SplitContainer)sender;
-            // SplitContainer does not expose resizeCalled, so it is read by reflection. The field
-            // name must match exactly; otherwise GetField returns null and GetValue throws.
+            // SplitContainer does not expose resizeCalled, so it is read by reflection. Mono's
+            // SplitContainer has no such field: GetField returns null, and the move is stored as
+            // the user's (its Panel1 is fixed, so resizing the form does not move the splitter).
             object viewnewname = sp.GetType().GetField("resizeCalled", System.Reflection.BindingFlags.Instance
               | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
-              | System.Reflection.BindingFlags.NonPublic).GetValue(sp);
+              | System.Reflection.BindingFlags.NonPublic)?.GetValue(sp);
             // When resizeCalled is false, the new position is stored. When it is true, the stored
             // position is put back unless the user is resizing the form.
             if (!Convert.ToBoolean(viewnewname)) {

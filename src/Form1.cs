@@ -189,7 +189,7 @@ namespace Программатор_ГМ2
 				}
 				// Relay totals are recounted for every selection, not only relay blocks, since
 				// replacing a relay block frees its relays.
-				UpdateCountRelay(typeDeviceInputLine, null, isShowMessge: true, TypeDeviceInputLineGMV2.Empty, -1);
+				UpdateCountRelay(typeDeviceInputLine, null, bAddDevice: true, TypeDeviceInputLineGMV2.Empty, -1);
 				// The relay count is capped at 35, the same total the free-relay figure is
 				// computed from.
 				if (ListData[1] > 35)

@@ -1,0 +1,103 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Windows.Forms;
+
+namespace Base
+{
+    /// <summary>Low and high byte of a log address or a limit.</summary>
+    public struct ItemsLog
+    {
+        public int low;
+        public int higt;
+    }
+
+    /// <summary>The serial ports of this computer and the panel's acknowledge frame.</summary>
+    public class Port
+    {
+        /// <summary>Acknowledge: 170, 0, 50, sequence, 1, 128, crc.</summary>
+        public byte[] ArrayOk = { 170, 0, 50, 0, 1, 128, 0 };
+
+        public static string[] GetPortNames()
+        {
+            string[] names = SerialPort.GetPortNames();
+            Array.Sort(names, StringComparer.Ordinal);
+            return names;
+        }
+
+        public string GetNameComPort(int index)
+        {
+            string[] names = GetPortNames();
+            return index >= 0 && index < names.Length ? names[index] : null;
+        }
+    }
+
+    /// <summary>Static handles of the main window's parts that other classes update.</summary>
+    public static class Hwnd
+    {
+        public static StatusStrip m_StatusStrip;
+        /// <summary>The grid of the open "information about blocks" dialog, filled from the 164 answers.</summary>
+        public static DataGridView m_GridInfAboutDevice;
+    }
+
+    /// <summary>Which log-tab actions the [Setting] section of Config.ini offers.</summary>
+    public static class MenuLog
+    {
+        public static bool bReadingLog = true, bHelp = true, bExport = true;
+    }
+
+    /// <summary>Which configuration-tab actions the [Setting] section of Config.ini offers.</summary>
+    public static class MenuProg
+    {
+        public static bool bSetTime = true;
+    }
+
+    /// <summary>Finds an open window of this program by its title.</summary>
+    public static class Descrip
+    {
+        public static bool FindDescription(string strTitle, string strClass)
+        {
+            foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
+            {
+                try
+                {
+                    if (process.MainWindowTitle == strTitle)
+                    {
+                        return true;
+                    }
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return false;
+        }
+    }
+
+    /// <summary>Writes the program's four logs as text files in the program folder.</summary>
+    public static class CError
+    {
+        static readonly object locker = new object();
+
+        static void Write(string file, string text)
+        {
+            lock (locker)
+            {
+                File.AppendAllText(Path.Combine(State.strPath_Direct ?? AppDomain.CurrentDomain.BaseDirectory, file), DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss.fff ") + text + Environment.NewLine);
+            }
+        }
+
+        public static void WriteErrorFile(Exception e, bool isAddSTackTrace = false)
+        {
+            Write("Error.txt", e.Message + (isAddSTackTrace ? Environment.NewLine + e.StackTrace : ""));
+        }
+
+        public static void WriteProtocolFile(string text) { Write("Protocol.txt", text); }
+
+        public static void WriteDebugeProtocolFile(string text) { Write("DebugProtocol.txt", text); }
+
+        public static void WriteRecivelFile(string text) { Write("ReciveData.txt", text); }
+    }
+}

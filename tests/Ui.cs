@@ -1,0 +1,145 @@
+// Test helpers: one UI thread with a message loop for the forms under test, reflection into
+// Form1's members, and answers to the modal message boxes the handlers show.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using Программатор_ГМ2;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    public static class Ui
+    {
+        static Control s_Pump;
+        static readonly object s_Lock = new object();
+        /// <summary>Texts of the message boxes closed by Answer.</summary>
+        public static readonly List<string> Messages = new List<string>();
+        public static DialogResult Answer = DialogResult.OK;
+
+        static Control Pump()
+        {
+            lock (s_Lock)
+            {
+                if (s_Pump == null)
+                {
+                    ManualResetEvent ready = new ManualResetEvent(false);
+                    Thread thread = new Thread(() =>
+                    {
+                        s_Pump = new Control();
+                        s_Pump.CreateControl();
+                        IntPtr handle = s_Pump.Handle;
+                        ready.Set();
+                        Application.Run();
+                    }) { IsBackground = true };
+                    thread.SetApartmentState(ApartmentState.STA);
+                    thread.Start();
+                    ready.WaitOne();
+                    new Thread(CloseMessageBoxes) { IsBackground = true }.Start();
+                }
+                return s_Pump;
+            }
+        }
+
+        /// <summary>Closes every modal message box with Answer, keeping its text.</summary>
+        static void CloseMessageBoxes()
+        {
+            while (true)
+            {
+                Thread.Sleep(100);
+                try
+                {
+                    s_Pump.BeginInvoke(new Action(() =>
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                        {
+                            if (form.GetType().Name.Contains("MessageBox") && form.Visible)
+                            {
+                                lock (Messages)
+                                {
+                                    Messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)) + form.Text);
+                                }
+                                form.DialogResult = Answer;
+                            }
+                        }
+                    }));
+                }
+                catch (Exception)
+                {
+                }
+            }
+        }
+
+        public static T Run<T>(Func<T> action)
+        {
+            return (T)Pump().Invoke(action);
+        }
+
+        public static void Run(Action action)
+        {
+            Pump().Invoke(action);
+        }
+
+        /// <summary>Waits, without holding the UI thread, until the condition holds on the UI thread.</summary>
+        public static bool WaitFor(Func<bool> condition, int seconds)
+        {
+            DateTime end = DateTime.Now.AddSeconds(seconds);
+            while (DateTime.Now < end)
+            {
+                if (Run(condition))
+                {
+                    return true;
+                }
+                Thread.Sleep(100);
+            }
+            return false;
+        }
+
+        public static Form1 NewForm()
+        {
+            return Run(() =>
+            {
+                Form1 form = new Form1();
+                form.Show();
+                return form;
+            });
+        }
+
+        public static void Close(Form1 form)
+        {
+            Run(() => form.Close());
+        }
+
+        public static object Field(object target, string name)
+        {
+            return target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(target);
+        }
+
+        public static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value);
+        }
+
+        public static object Call(object target, string name, params object[] args)
+        {
+            return target.GetType().GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(target, args);
+        }
+
+        public static T Control<T>(Form1 form, string name)
+        {
+            return (T)Field(form, name);
+        }
+
+        /// <summary>Config.ini beside the program under test, with the given [Setting] lines.</summary>
+        public static string WriteConfig(params string[] settings)
+        {
+            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config.ini");
+            File.WriteAllLines(path, new[] { "[Setting]" }.Concat(settings));
+            return path;
+        }
+    }
+}
