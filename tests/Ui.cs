@@ -61,7 +61,9 @@ namespace Tests
                             {
                                 lock (Messages)
                                 {
-                                    Messages.Add(string.Join(" ", form.Controls.Cast<Control>().Select(c => c.Text)) + form.Text);
+                                    // Mono's message box draws its text itself: it is in one of its string fields.
+                                    Messages.Add(string.Join(" ", form.GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic)
+                                        .Where(f => f.FieldType == typeof(string)).Select(f => f.GetValue(form))));
                                 }
                                 form.DialogResult = Answer;
                             }

@@ -1,0 +1,179 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using Base;
+using PassportEditControl;
+using TelefonEditControl;
+using Xunit;
+using Программатор_ГМ2;
+
+namespace Tests
+{
+    [Collection("ui")]
+    public class ConfigTests : IDisposable
+    {
+        readonly Form1 form;
+
+        public ConfigTests()
+        {
+            Ui.WriteConfig();
+            form = Ui.NewForm();
+        }
+
+        public void Dispose()
+        {
+            Ui.Close(form);
+        }
+
+        /// <summary>Chooses a type in the combo of an input line, as the grid's editing combo does.</summary>
+        void ChooseLine(int row, string text)
+        {
+            Ui.SetField(form, "m_RowIndex", row);
+            Ui.SetField(form, "m_ColumnIndex", 0);
+            Ui.SetField(form, "m_bUpdateAccess", true);
+            ComboBox combo = new ComboBox { Text = text };
+            Ui.Call(form, "cmb_DropDownClosed1", combo, EventArgs.Empty);
+        }
+
+        DataGridView Grid(int n)
+        {
+            return Ui.Control<DataGridView>(form, "dataGridView" + n);
+        }
+
+        void Click(int grid, string handler, int row, int column)
+        {
+            Ui.Call(form, handler, Grid(grid), new DataGridViewCellMouseEventArgs(column, row, 1, 1, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)));
+        }
+
+        [Fact]
+        public void InputLineRulesAddBlocksAndRejectASecondAutoCallBlock()
+        {
+            Ui.Run(() =>
+            {
+                TreeView tree = Ui.Control<TreeView>(form, "treeView1");
+                ChooseLine(1, "Блок Ключей");
+                ChooseLine(2, "Блок клавиатуры");
+                ChooseLine(3, "Блок Автодозвона");
+                Assert.Equal(new[] { 12, 1 }, new[] { form.ListData[4], form.ListData[5] });
+                Assert.Equal(11, tree.Nodes.Count);
+                Assert.Equal(TypeDeviceInputLineGMV2.GM, form.Data.GetTypeDeviceInputLine(3));
+                // The keyboard watches the first ListData[0] zones.
+                Assert.True((bool)Grid(11).Rows[29].Cells[2].Value);
+
+                Ui.Messages.Clear();
+                ChooseLine(4, "Блок Автодозвона");
+                Assert.Equal("Не используется", Grid(1).Rows[4].Cells[0].Value);
+                Assert.Equal(TypeDeviceInputLineGMV2.Empty, form.Data.GetTypeDeviceInputLine(4));
+                Assert.Equal(11, tree.Nodes.Count);
+
+                // The auto-call block replaced: its nodes go.
+                ChooseLine(3, "Не используется");
+                Assert.Equal(9, tree.Nodes.Count);
+            });
+            Assert.Contains(Ui.Messages, m => m.Contains("Максимальное количество 'Блоков Автодозвона'"));
+        }
+
+        [Fact]
+        public void RelayBlockAddsEightRelaysToTheCountsAndTheRelayGrid()
+        {
+            Ui.Run(() =>
+            {
+                ChooseLine(5, "Блок Реле");
+                Assert.Equal(8, form.ListData[3]);
+                Assert.Equal(11, form.ListData[1]);
+                Ui.Call(form, "UpdateStatusRelay");
+                DataGridView relays = Grid(6);
+                Assert.True(relays.Columns[10].Visible);
+                Assert.False(relays.Columns[11].Visible);
+                Assert.Equal("Реле 3", relays.Columns[2].HeaderCell.Value);
+                Assert.Equal("Блок 6\nРеле 4", relays.Columns[3].HeaderCell.Value);
+
+                ChooseLine(5, "Не используется");
+                Assert.Equal(new[] { 0, 3 }, new[] { form.ListData[3], form.ListData[1] });
+            });
+        }
+
+        [Fact]
+        public void PhoneZonesNeedANumberAndFollowTheirGroupHeader()
+        {
+            Ui.Run(() =>
+            {
+                DataGridView phones = Grid(12);
+                Click(12, "dataGridView12_CellMouseClick", 6, 1);
+                Assert.False((bool)phones.Rows[6].Cells[1].Value);
+
+                phones.Rows[0].Cells[1].Value = new Telefon("89001234567");
+                Click(12, "dataGridView12_CellMouseClick", 4, 1);
+                Assert.True(Enumerable.Range(5, 30).All(r => (bool)phones.Rows[r].Cells[1].Value));
+                Click(12, "dataGridView12_CellMouseClick", 7, 1);
+                Assert.False((bool)phones.Rows[7].Cells[1].Value);
+                Assert.False((bool)phones.Rows[4].Cells[1].Value);
+                Click(12, "dataGridView12_CellMouseClick", 7, 1);
+                Assert.True((bool)phones.Rows[4].Cells[1].Value);
+            });
+            Assert.Contains(Ui.Messages, m => m.Contains("Не задан номер телефона"));
+        }
+
+        [Fact]
+        public void AccessPortTakesOneGuardZoneOnly()
+        {
+            Ui.Run(() =>
+            {
+                DataGridView ports = Grid(9);
+                Click(9, "dataGridView9_CellMouseClick", 8, 0);
+                Click(9, "dataGridView9_CellMouseUp", 8, 0);
+                Assert.True((bool)ports.Rows[8].Cells[0].Value);
+                Click(9, "dataGridView9_CellMouseClick", 9, 0);
+                Click(9, "dataGridView9_CellMouseUp", 9, 0);
+                Assert.False((bool)ports.Rows[9].Cells[0].Value);
+            });
+        }
+
+        static List<string> Cells(Form1 form)
+        {
+            return form.ListDataGrid.SelectMany((g, i) => g.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>()
+                .Select(c => i + ":" + c.RowIndex + ":" + c.ColumnIndex + "=" + c.Value))).ToList();
+        }
+
+        [Fact]
+        public void ConfigurationFileGivesBackTheSameGrids()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "roundtrip.gmv2");
+            List<string> before = null;
+            Ui.Run(() =>
+            {
+                ChooseLine(2, "Блок Автодозвона");
+                ChooseLine(3, "Порт Доступа");
+                form.Data.SetTypeKey(1, 4);
+                Grid(4).Rows[CData.RowTypeSH].Cells[2].Value = false;
+                Grid(4).Rows[CData.RowTypeSH + 2].Cells[2].Value = true;
+                Grid(4).Rows[20].Cells[2].Value = 15;
+                Grid(5).Rows[4].Cells[1].Value = true;
+                Grid(6).Rows[9].Cells[0].Value = "7";
+                Grid(8).Rows[2].Cells[4].Value = new Passport("0011223344AA");
+                Grid(12).Rows[0].Cells[0].Value = new Telefon("8-900-123");
+                Grid(13).Rows[3].Cells[0].Value = "Тревога ШС2";
+                before = Cells(form);
+                CReadAndSaveConfig config = new CReadAndSaveConfig();
+                config.PathIniFile(path);
+                Ui.Call(form, "SaveConfigFile", config);
+
+                // What toolStripButton3 does once a file is chosen.
+                Ui.Call(form, "DeleteItemsModulAutoCall");
+                form.Data.DefaultDevice(ref form.Data, ref form.ListDataGrid, ref form.ListData, form.m_eManualTypeDeviceGM);
+                Assert.NotEqual(before, Cells(form));
+                Ui.SetField(form, "m_strSaveName", path);
+                form.ReadFile();
+            });
+            Ui.Run(() =>
+            {
+                Assert.Equal(before, Cells(form));
+                Assert.Equal(TypeDeviceInputLineGMV2.Reader, form.Data.GetTypeDeviceInputLine(3));
+                Assert.Equal(11, Ui.Control<TreeView>(form, "treeView1").Nodes.Count);
+                Assert.Equal("ГМ2, ШС: 30", Ui.Control<StatusStrip>(form, "statusStrip1").Items["toolStripStatusLabel1"].Text);
+            });
+        }
+    }
+}
