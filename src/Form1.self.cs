@@ -1080,8 +1080,8 @@ namespace Программатор_ГМ2
                                                                         buffer2[7] = (Byte) State.nNumberImemTM;
 
                                                                         buffer2[8] = (Byte) 0;
-                                                                        Data.SetKeyTM(State.nNumberSh - 1,
-                                                                                      State.nNumberImemTM - 1, null);
+                                                                        Data.SetKeyTM(State.nNumberImemTM - 1,
+                                                                                      State.nNumberSh - 1, null);
 
                                                                         buffer2[8] = (Byte) Data.GetCrc(buffer2);
                                                                         if (serialPort1.IsOpen)

@@ -136,6 +136,50 @@ namespace Tests
             return (T)Field(form, name);
         }
 
+        /// <summary>Runs stubs/device/start with an argument: "" a fresh panel, "pause", "resume".</summary>
+        public static void Panel(string argument)
+        {
+            string start = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../stubs/device/start"));
+            System.Diagnostics.Process process = System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo("bash", "\"" + start + "\" " + argument) { UseShellExecute = false });
+            process.WaitForExit();
+        }
+
+        /// <summary>Picks the panel's port and presses the connect button.</summary>
+        public static void Connect(Form1 form)
+        {
+            Run(() =>
+            {
+                ToolStripComboBox ports = Control<ToolStripComboBox>(form, "toolStripComboBox1");
+                ports.SelectedIndex = ports.Items.IndexOf("/dev/ttyUSB9");
+                ToolStripButton connect = Control<ToolStripButton>(form, "toolStripButton1");
+                connect.Checked = true;
+                Call(form, "toolStripButton1_Click", connect, EventArgs.Empty);
+            });
+        }
+
+        public static void Disconnect(Form1 form)
+        {
+            Run(() =>
+            {
+                ToolStripButton connect = Control<ToolStripButton>(form, "toolStripButton1");
+                connect.Checked = false;
+                Call(form, "toolStripButton1_Click", connect, EventArgs.Empty);
+            });
+            WaitFor(() => !((System.IO.Ports.SerialPort)Field(form, "serialPort1")).IsOpen, 5);
+        }
+
+        /// <summary>Waits for an open form of type T (shown by any thread) and answers it.</summary>
+        public static T AnswerForm<T>(DialogResult result, int seconds) where T : Form
+        {
+            T found = null;
+            WaitFor(() => (found = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible)) != null, seconds);
+            if (found != null)
+            {
+                found.Invoke(new Action(() => found.DialogResult = result));
+            }
+            return found;
+        }
+
         /// <summary>Config.ini beside the program under test, with the given [Setting] lines.</summary>
         public static string WriteConfig(params string[] settings)
         {

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Forms;
+using Base;
+using BaseWinForm;
+using PassportEditControl;
+using TelefonEditControl;
+using Xunit;
+using Программатор_ГМ2;
+
+namespace Tests
+{
+    [Collection("ui")]
+    public class PanelConfigTests : IDisposable
+    {
+        readonly Form1 form;
+
+        public PanelConfigTests()
+        {
+            Ui.WriteConfig();
+            Ui.Panel("");
+            form = Ui.NewForm();
+            Ui.Connect(form);
+            Ui.AnswerForm<CDialogEinlesenKonfig>(DialogResult.Cancel, 10);
+        }
+
+        public void Dispose()
+        {
+            Ui.Disconnect(form);
+            Ui.Close(form);
+        }
+
+        DataGridView Grid(int n)
+        {
+            return Ui.Control<DataGridView>(form, "dataGridView" + n);
+        }
+
+        /// <summary>Every cell of the grids that the panel keeps (not the log, nor the GSM zones).</summary>
+        List<string> Cells()
+        {
+            return Ui.Run(() => form.ListDataGrid.Take(12).SelectMany((g, i) => i == 1 ? Enumerable.Empty<string>() : g.Rows.Cast<DataGridViewRow>()
+                .SelectMany(r => r.Cells.Cast<DataGridViewCell>().Select(c => i + ":" + c.RowIndex + ":" + c.ColumnIndex + "=" + c.Value))).ToList());
+        }
+
+        void ChooseLine(int row, string text)
+        {
+            Ui.SetField(form, "m_RowIndex", row);
+            Ui.SetField(form, "m_ColumnIndex", 0);
+            Ui.SetField(form, "m_bUpdateAccess", true);
+            Ui.Call(form, "cmb_DropDownClosed1", new ComboBox { Text = text }, EventArgs.Empty);
+        }
+
+        void SetZoneType(int zone, TypeShDevice type)
+        {
+            for (int i = 0; i < 10; i++)
+            {
+                Grid(4).Rows[CData.RowTypeSH + i].Cells[zone].Value = i == (int)type;
+            }
+            Grid(4).Rows[0].Cells[zone].Value = form.Data.GetTypeSHTextReduction(zone);
+        }
+
+        readonly List<string> texts = new List<string>();
+
+        /// <summary>Keeps every text that the progress dialog shows.</summary>
+        void Watch()
+        {
+            form.ReadConfig.label1.TextChanged += (s, e) => texts.Add(form.ReadConfig.label1.Text);
+        }
+
+        string Finished(Form dialog, int seconds)
+        {
+            Ui.WaitFor(() => !State.bSaveConfig && !State.bSaveConfigDelay && !State.bSaveKeyTM && !State.bGetKeyFromDevice && !State.bResstDevice
+                && !State.bLoadConfig && !State.bLoadKeyTM && !State.bSaveBPO && !State.bSaveBPOTM && !State.bGetKeyFromBPODevice, seconds);
+            return Ui.Run(() => ((DialogMessage)dialog).label1.Text);
+        }
+
+        [Fact]
+        public void ConfigurationWrittenToThePanelComesBackTheSame()
+        {
+            Ui.Run(() =>
+            {
+                ChooseLine(2, "Блок Ключей");
+                ChooseLine(3, "Блок Реле");
+                ChooseLine(4, "Блок Автодозвона");
+                SetZoneType(0, TypeShDevice.DELETE);
+                SetZoneType(1, TypeShDevice.TECHNOLOGY);
+                Grid(4).Rows[CData.RowFlagSH + 2].Cells[1].Value = true;
+                Grid(4).Rows[19].Cells[0].Value = "12";
+                Grid(4).Rows[21].Cells[1].Value = "1234";
+                Grid(5).Rows[1].Cells[2].Value = true;
+                form.Data.SetTypeRelay(4, 2);
+                Grid(6).Rows[9].Cells[4].Value = "5";
+                Grid(6).Rows[State.usOffsetForShReleayGM + 1].Cells[4].Value = true;
+                form.Data.SetTypeKey(6, 3);
+                Grid(7).Rows[State.usOffsetForShKeyGM].Cells[6].Value = true;
+                Grid(8).Rows[0].Cells[0].Value = new Passport("0102030405A6");
+                Grid(8).Rows[3].Cells[1].Value = new Passport("FFEE00112233");
+                Grid(9).Rows[0].Cells[2].Value = new Passport("123456789ABC");
+                Grid(10).Rows[0].Cells[1].Value = 300;
+                Grid(12).Rows[0].Cells[0].Value = new Telefon("89001234567");
+                Grid(12).Rows[1].Cells[0].Value = "SMS";
+                Grid(12).Rows[6].Cells[0].Value = true;
+                Grid(13).Rows[1].Cells[0].Value = "250";
+                Grid(13).Rows[4].Cells[0].Value = "Пожар ШС3";
+                Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
+                Watch();
+            });
+            Finished(form.ReadConfig, 120);
+            Assert.Contains("Настройки сохранены", texts);
+            List<string> written = Cells();
+            Assert.Contains("2:21:1=1240", written);
+
+            Ui.Run(() => Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty));
+            Assert.Equal("Настройки прочитаны", Finished(form.ReadConfig, 60));
+            Assert.Equal(written, Cells());
+            Assert.Equal(12, form.ListData[4]);
+            Assert.Equal(TypeDeviceInputLineGMV2.Rele, form.Data.GetTypeDeviceInputLine(3));
+        }
+
+        [Fact]
+        public void KeyRemovedFromTheGridIsDeletedFromThePanel()
+        {
+            Ui.Run(() =>
+            {
+                Grid(8).Rows[1].Cells[11].Value = new Passport("A1A2A3A4A5A6");
+                Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
+            });
+            Finished(form.ReadConfig, 120);
+            Ui.Run(() =>
+            {
+                form.Data.SetTypeForum(TypeForums.KeyTM_GM);
+                Ui.SetField(form, "m_RowIndex", 1);
+                Ui.SetField(form, "m_ColumnIndex", 11);
+                Ui.Call(form, "удалитьКлючToolStripMenuItem_Click", null, EventArgs.Empty);
+                Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
+            });
+            Finished(form.ReadConfig, 120);
+            Ui.Run(() =>
+            {
+                Grid(8).Rows[1].Cells[11].Value = new Passport("FFFFFFFFFFFF");
+                Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty);
+            });
+            Assert.Equal("Настройки прочитаны", Finished(form.ReadConfig, 60));
+            Assert.Null(Ui.Run(() => Grid(8).Rows[1].Cells[11].Value));
+        }
+
+        [Fact]
+        public void BpoSaveThenFactoryResetPutsThePanelBackAtItsDefaults()
+        {
+            Ui.Run(() =>
+            {
+                SetZoneType(5, TypeShDevice.FIRE);
+                Grid(8).Rows[0].Cells[0].Value = new Passport("00000000BEEF");
+                Ui.Call(form, "toolStripButton13_Click", null, EventArgs.Empty);
+            });
+            Finished(form.ReadConfig, 60);
+            Ui.Run(() =>
+            {
+                form.Data.DefaultDevice(ref form.Data, ref form.ListDataGrid, ref form.ListData, form.m_eManualTypeDeviceGM);
+                Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty);
+            });
+            Assert.Equal("Настройки прочитаны", Finished(form.ReadConfig, 60));
+            Assert.Equal(TypeShDevice.FIRE, Ui.Run(() => form.Data.GetTypeSH(5)));
+            Assert.Equal("00000000BEEF", Ui.Run(() => Grid(8).Rows[0].Cells[0].Value.ToString()));
+
+            Ui.Run(() => Ui.Call(form, "toolStripButton8_Click", null, EventArgs.Empty));
+            Assert.True(Ui.WaitFor(() => form.ReadConfig.label1.Text == "Настройки cброшены на заводские", 10));
+            Ui.Run(() => Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty));
+            Assert.Equal("Настройки прочитаны", Finished(form.ReadConfig, 60));
+            Assert.Equal(TypeShDevice.NOT_USED, Ui.Run(() => form.Data.GetTypeSH(5)));
+            Assert.Null(Ui.Run(() => Grid(8).Rows[0].Cells[0].Value));
+        }
+
+        [Fact]
+        public void ClockIsSetFromTheComputer()
+        {
+            Ui.Run(() => Ui.Call(form, "toolStripButton11_Click", null, EventArgs.Empty));
+            Assert.True(Ui.WaitFor(() => !State.bSetTimeDevice && !State.bCloseDlgTime && !form.ReadConfig.Visible, 10));
+            Assert.True(Ui.WaitFor(() => Ui.Control<StatusStrip>(form, "statusStrip1").Items["toolStripStatusLabel2"].Text.StartsWith(DateTime.Now.ToString("dd.MM.yyyy HH:mm")), 5));
+        }
+    }
+}
