@@ -12,25 +12,8 @@ using Программатор_ГМ2;
 namespace Tests
 {
     [Collection("ui")]
-    public class PanelConfigTests : IDisposable
+    public class PanelConfigTests : ConnectedForm
     {
-        readonly Form1 form;
-
-        public PanelConfigTests()
-        {
-            Ui.WriteConfig();
-            Ui.Panel("");
-            form = Ui.NewForm();
-            Ui.Connect(form);
-            Ui.AnswerForm<CDialogEinlesenKonfig>(DialogResult.Cancel, 10);
-        }
-
-        public void Dispose()
-        {
-            Ui.Disconnect(form);
-            Ui.Close(form);
-        }
-
         DataGridView Grid(int n)
         {
             return Ui.Control<DataGridView>(form, "dataGridView" + n);

@@ -180,12 +180,54 @@ namespace Tests
             return found;
         }
 
+        /// <summary>Answers the next file dialog with a file name, from another thread, while the caller shows it.</summary>
+        public static void AnswerFileDialog(string path)
+        {
+            new Thread(() =>
+            {
+                Form dialog = null;
+                WaitFor(() => (dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f.Visible && f.GetType().Name == "DialogForm")) != null, 10);
+                Run(() =>
+                {
+                    ComboBox name = All(dialog).OfType<ComboBox>().First(c => c.DropDownStyle == ComboBoxStyle.DropDown);
+                    name.Text = path;
+                    All(dialog).OfType<Button>().First(b => b.Text == "Save" || b.Text == "Open").PerformClick();
+                });
+            }) { IsBackground = true }.Start();
+        }
+
+        static IEnumerable<Control> All(Control parent)
+        {
+            return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
+        }
+
         /// <summary>Config.ini beside the program under test, with the given [Setting] lines.</summary>
         public static string WriteConfig(params string[] settings)
         {
             string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Config.ini");
             File.WriteAllLines(path, new[] { "[Setting]" }.Concat(settings));
             return path;
+        }
+    }
+
+    /// <summary>A main window connected to a fresh panel stand-in, its load prompt declined.</summary>
+    public abstract class ConnectedForm : IDisposable
+    {
+        protected readonly Form1 form;
+
+        protected ConnectedForm()
+        {
+            Ui.WriteConfig();
+            Ui.Panel("");
+            form = Ui.NewForm();
+            Ui.Connect(form);
+            Ui.AnswerForm<BaseWinForm.CDialogEinlesenKonfig>(DialogResult.Cancel, 10);
+        }
+
+        public void Dispose()
+        {
+            Ui.Disconnect(form);
+            Ui.Close(form);
         }
     }
 }

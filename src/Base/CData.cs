@@ -58,6 +58,8 @@ namespace Base
 
             Build(grids[1], new[] { "№", "Дата и время", "Код", "Событие", "ШС / линия" }, new string[0], null);
             grids[1].AllowUserToAddRows = true;
+            grids[1].Columns[1].Width = 130;
+            grids[1].Columns[3].Width = 220;
             foreach (DataGridViewColumn column in grids[1].Columns)
             {
                 column.ReadOnly = true;
@@ -653,7 +655,9 @@ namespace Base
                     ItemsLog item = IncItemLog((int)State.lAdrressRecord);
                     if (State.bTransledLog && !State.bMessageError && frame[6] == item.low && frame[7] == item.higt)
                     {
-                        if (frame[4] >= 9)
+                        // The read asks for 1025 addresses (0, 1023 to 1, 1023 again): the log's
+                        // 1024 records are taken once.
+                        if (frame[4] >= 9 && State.lShowRecord <= 1023)
                         {
                             AddLogRow(grids[1], frame);
                         }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
 namespace Base
@@ -54,25 +55,69 @@ namespace Base
         public static bool bSetTime = true;
     }
 
-    /// <summary>Finds an open window of this program by its title.</summary>
+    /// <summary>Finds an open window on the X display by its title.</summary>
     public static class Descrip
     {
+        [DllImport("libX11.so.6")] static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")] static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libX11.so.6")] static extern IntPtr XDefaultRootWindow(IntPtr display);
+        [DllImport("libX11.so.6")] static extern int XQueryTree(IntPtr display, IntPtr window, out IntPtr root, out IntPtr parent, out IntPtr children, out int count);
+        [DllImport("libX11.so.6")] static extern int XFetchName(IntPtr display, IntPtr window, out IntPtr name);
+        [DllImport("libX11.so.6")] static extern int XFree(IntPtr data);
+
         public static bool FindDescription(string strTitle, string strClass)
         {
-            foreach (System.Diagnostics.Process process in System.Diagnostics.Process.GetProcesses())
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            if (display == IntPtr.Zero)
             {
-                try
+                return false;
+            }
+            try
+            {
+                return Find(display, XDefaultRootWindow(display), strTitle);
+            }
+            finally
+            {
+                XCloseDisplay(display);
+            }
+        }
+
+        static bool Find(IntPtr display, IntPtr window, string strTitle)
+        {
+            IntPtr name;
+            if (XFetchName(display, window, out name) != 0 && name != IntPtr.Zero)
+            {
+                bool found = Marshal.PtrToStringAnsi(name) == strTitle;
+                XFree(name);
+                if (found)
                 {
-                    if (process.MainWindowTitle == strTitle)
+                    return true;
+                }
+            }
+            IntPtr root, parent, children;
+            int count;
+            if (XQueryTree(display, window, out root, out parent, out children, out count) == 0)
+            {
+                return false;
+            }
+            try
+            {
+                for (int i = 0; i < count; i++)
+                {
+                    if (Find(display, Marshal.ReadIntPtr(children, i * IntPtr.Size), strTitle))
                     {
                         return true;
                     }
                 }
-                catch (Exception)
+                return false;
+            }
+            finally
+            {
+                if (children != IntPtr.Zero)
                 {
+                    XFree(children);
                 }
             }
-            return false;
         }
     }
 
