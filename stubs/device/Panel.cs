@@ -84,6 +84,8 @@ namespace GM2Panel
         }
 
         // Builds a panel frame 170, b1, 0, seq, len, cmd, payload, crc and queues it for stdout.
+        static double lastAnswer = -1;
+
         static void Send(byte b1, byte cmd, params byte[] payload)
         {
             var f = new byte[payload.Length + 7];
@@ -96,6 +98,7 @@ namespace GM2Panel
                 if (paused) return;
                 f[3] = seq++;
                 f[f.Length - 1] = Crc(f);
+                if (cmd != 1 && b1 == 50) lastAnswer = Seconds;
                 Out.Add(f);
             }
         }
@@ -117,7 +120,8 @@ namespace GM2Panel
             catch (Exception e) { Say("output closed: " + e.Message); Environment.Exit(0); }
         }
 
-        // Status frame every 10 ms (skipped while nobody drains the output), clock frame every second.
+        // Status frame every 10 ms unless an answer went out in that time (skipped while nobody drains
+        // the output), clock frame every second.
         static void Ticker()
         {
             double next = Seconds, nextClock = next;
@@ -137,7 +141,9 @@ namespace GM2Panel
                     byte state;
                     uint t;
                     lock (Gate) { state = (byte) (Seconds < busyUntil ? 1 : 0); t = Now(); }
-                    Send(50, 1, state);
+                    // The bus cycle's status frame gives way to answers: a program that asks on
+                    // every frame it gets would otherwise start a new chain of requests with each.
+                    if (Seconds - lastAnswer >= 0.010) Send(50, 1, state);
                     if (Seconds >= nextClock)
                     {
                         Send(255, 2, (byte) t, (byte) (t >> 8), (byte) (t >> 16), (byte) (t >> 24));
