@@ -99,6 +99,13 @@ namespace Tests
             Assert.Equal(written, Cells());
             Assert.Equal(12, form.ListData[4]);
             Assert.Equal(TypeDeviceInputLineGMV2.Rele, form.Data.GetTypeDeviceInputLine(3));
+
+            // Information about blocks lists the panel's lines from its 164 answers.
+            Ui.Run(() => form.BeginInvoke(new Action(() => Ui.Call(form, "информацияОБлокахToolStripMenuItem_Click", null, EventArgs.Empty))));
+            Assert.True(Ui.WaitFor(() => !State.bLoadInfoAboutAllD && Hwnd.m_GridInfAboutDevice != null, 20));
+            string[] blocks = Ui.Run(() => Hwnd.m_GridInfAboutDevice.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0].Value.ToString()).ToArray());
+            Assert.Equal(new[] { "Блок Ключей, линия 2", "Блок Реле, линия 3", "Блок Автодозвона, линия 4" }, blocks);
+            Ui.AnswerForm<DialogInfAboutDevice>(DialogResult.OK, 5);
         }
 
         [Fact]

@@ -675,12 +675,13 @@ namespace Base
                     }
                     break;
                 case 164:
+                    // Line n of the request is row n - 1 of the input-line grid.
                     if (State.bLoadInfoAboutAllD && frame[6] == State.nNumberSh)
                     {
                         DataGridView grid = Hwnd.m_GridInfAboutDevice;
                         if (frame[7] != 0 && grid != null && !grid.IsDisposed)
                         {
-                            object[] row = { InfoAboutDevice.GetNameDeviceCode(frame[7] + 1) + ", линия " + frame[6], frame[8], frame[9], frame[10], frame[11] };
+                            object[] row = { InfoAboutDevice.GetNameDeviceCode(frame[7] + 1) + ", линия " + (frame[6] - 1), frame[8], frame[9], frame[10], frame[11] };
                             grid.BeginInvoke(new Action(() => grid.Rows.Add(row)));
                         }
                         State.nNumberSh = frame[6] + 1;
