@@ -131,6 +131,36 @@ namespace Tests
             });
         }
 
+        /// <summary>A left click on a cell, as the grid gets it from the mouse.</summary>
+        static void Press(DataGridView grid, int row, int column)
+        {
+            System.Drawing.Rectangle cell = grid.GetCellDisplayRectangle(column, row, false);
+            MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, cell.X + 5, cell.Y + 5, 0);
+            foreach (string name in new[] { "OnMouseDown", "OnMouseUp" })
+            {
+                typeof(Control).GetMethod(name, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(grid, new object[] { e });
+            }
+        }
+
+        [Fact]
+        public void DeleteKeyClearsTheSelectedKeyCell()
+        {
+            Ui.Run(() =>
+            {
+                TreeView tree = Ui.Control<TreeView>(form, "treeView1");
+                Ui.Control<TabControl>(form, "tabControl1").SelectedIndex = 1;
+                tree.SelectedNode = tree.Nodes[5];
+                DataGridView keys = Grid(8);
+                keys.Rows[0].Cells[0].Value = new Passport("A1B2C3D4E5F6");
+                keys.Rows[2].Cells[1].Value = new Passport("0000000000FF");
+                Press(keys, 2, 1);
+                Press(keys, 0, 0);
+                Ui.Call(form, "удалитьКлючToolStripMenuItem_Click", null, EventArgs.Empty);
+                Assert.Null(keys.Rows[0].Cells[0].Value);
+                Assert.NotNull(keys.Rows[2].Cells[1].Value);
+            });
+        }
+
         static List<string> Cells(Form1 form)
         {
             return form.ListDataGrid.SelectMany((g, i) => g.Rows.Cast<DataGridViewRow>().SelectMany(r => r.Cells.Cast<DataGridViewCell>()
