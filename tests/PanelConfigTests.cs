@@ -43,14 +43,6 @@ namespace Tests
             Grid(4).Rows[0].Cells[zone].Value = form.Data.GetTypeSHTextReduction(zone);
         }
 
-        readonly List<string> texts = new List<string>();
-
-        /// <summary>Keeps every text that the progress dialog shows.</summary>
-        void Watch()
-        {
-            form.ReadConfig.label1.TextChanged += (s, e) => texts.Add(form.ReadConfig.label1.Text);
-        }
-
         string Finished(Form dialog, int seconds)
         {
             Ui.WaitFor(() => !State.bSaveConfig && !State.bSaveConfigDelay && !State.bSaveKeyTM && !State.bGetKeyFromDevice && !State.bResstDevice
@@ -87,10 +79,8 @@ namespace Tests
                 Grid(13).Rows[1].Cells[0].Value = "250";
                 Grid(13).Rows[4].Cells[0].Value = "Пожар ШС3";
                 Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
-                Watch();
             });
-            Finished(form.ReadConfig, 120);
-            Assert.Contains("Настройки сохранены", texts);
+            Assert.Equal("Настройки сохранены\nПерезагрузка прибора", Finished(form.ReadConfig, 120));
             List<string> written = Cells();
             Assert.Contains("2:21:1=1240", written);
 

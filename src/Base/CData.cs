@@ -912,12 +912,19 @@ namespace Base
 
         #region Thread-safe updates of controls
 
-        /// <summary>Sets the text of a label, a status-strip item or any control from any thread.</summary>
+        /// <summary>
+        /// Sets the text of a label, a status-strip item or any control from any thread. A log
+        /// dialog's text is the count of records read; a reboot keeps the message of the save it ends.
+        /// </summary>
         public void UpdateText(object control, string text, TypWindows window, object more = null)
         {
             if (text == null)
             {
                 return;
+            }
+            if (window == TypWindows.Log)
+            {
+                text = "Прочитано записей: " + text;
             }
             ToolStripItem item = control as ToolStripItem;
             Control owner = item != null ? (Control)item.Owner : control as Control;
@@ -930,6 +937,10 @@ namespace Base
                 if (item != null)
                 {
                     item.Text = text;
+                }
+                else if (window == TypWindows.Reboot)
+                {
+                    ((Control)control).Text = ((Control)control).Text.Split('\n')[0] + "\nПерезагрузка прибора";
                 }
                 else
                 {

@@ -47,7 +47,7 @@ namespace BaseWinForm
         /// <summary>
         /// The toolbar during an operation: when it starts (or the link falls silent) every button of
         /// a panel operation is disabled; when it ends (None, Generalplus, Log, WinRead, WinConnect)
-        /// the visible buttons come back.
+        /// they come back.
         /// </summary>
         public void SetActionControlButton(ToolStrip strip, TypWindows window, bool bEnable, object more = null, TypeActionForControl action = TypeActionForControl.Empty, object more2 = null, object more3 = null, object more4 = null)
         {
@@ -60,7 +60,7 @@ namespace BaseWinForm
                     {
                         continue;
                     }
-                    item.Enabled = !start && item.Visible;
+                    item.Enabled = !start;
                 }
             });
         }
