@@ -600,9 +600,9 @@ namespace Base
             return Epoch.AddSeconds(BitConverter.ToUInt32(frame, first));
         }
 
-        static bool IsFrame(byte[] frame)
+        bool IsFrame(byte[] frame)
         {
-            return frame.Length >= 7 && frame.Length == frame[4] + 6 && frame[frame.Length - 1] == (new CData()).GetCrc(frame);
+            return frame.Length >= 7 && frame.Length == frame[4] + 6 && frame[frame.Length - 1] == GetCrc(frame);
         }
 
         /// <summary>True for a good clock frame (170, 255, 0, …).</summary>
@@ -681,7 +681,7 @@ namespace Base
                         DataGridView grid = Hwnd.m_GridInfAboutDevice;
                         if (frame[7] != 0 && grid != null && !grid.IsDisposed)
                         {
-                            object[] row = { InfoAboutDevice.GetNameDeviceCode(frame[7] + 1) + ", линия " + (frame[6] - 1), frame[8], frame[9], frame[10], frame[11] };
+                            object[] row = { InfoAboutDevice.GetName(DescriptionTypDevice.NameInputLine, frame[7]) + ", линия " + (frame[6] - 1), frame[8], frame[9], frame[10], frame[11] };
                             grid.BeginInvoke(new Action(() => grid.Rows.Add(row)));
                         }
                         State.nNumberSh = frame[6] + 1;
@@ -927,12 +927,7 @@ namespace Base
                 text = "Прочитано записей: " + text;
             }
             ToolStripItem item = control as ToolStripItem;
-            Control owner = item != null ? (Control)item.Owner : control as Control;
-            if (owner == null || owner.IsDisposed)
-            {
-                return;
-            }
-            Action set = () =>
+            RunOnUi(item != null ? item.Owner : control as Control, () =>
             {
                 if (item != null)
                 {
@@ -946,32 +941,29 @@ namespace Base
                 {
                     ((Control)control).Text = text;
                 }
-            };
-            if (owner.InvokeRequired)
-            {
-                owner.BeginInvoke(set);
-            }
-            else
-            {
-                set();
-            }
+            });
         }
 
         /// <summary>Moves a progress bar to a value within its range, from any thread.</summary>
         public void UpdateProgressBar(ProgressBar bar, long value, TypeUpdateProgressBar type = TypeUpdateProgressBar.Config)
         {
-            if (bar == null || bar.IsDisposed)
+            RunOnUi(bar, () => bar.Value = (int)Math.Max(bar.Minimum, Math.Min(bar.Maximum, value)));
+        }
+
+        /// <summary>Runs an update of a control on its thread: at once there, queued from any other.</summary>
+        internal static void RunOnUi(Control control, Action action)
+        {
+            if (control == null || control.IsDisposed)
             {
                 return;
             }
-            Action set = () => bar.Value = (int)Math.Max(bar.Minimum, Math.Min(bar.Maximum, value));
-            if (bar.InvokeRequired)
+            if (control.InvokeRequired)
             {
-                bar.BeginInvoke(set);
+                control.BeginInvoke(action);
             }
             else
             {
-                set();
+                action();
             }
         }
 

@@ -35,41 +35,46 @@ namespace Base
             return lines.FindIndex(l => l.Trim() == "[" + section + "]");
         }
 
+        /// <summary>The line of a key in the section that starts at line section, or -1; end is the line after the section.</summary>
+        static int FindKey(List<string> lines, int section, string key, out int end)
+        {
+            for (end = section + 1; end < lines.Count && !lines[end].StartsWith("["); end++)
+            {
+                int equal = lines[end].IndexOf('=');
+                if (equal > 0 && lines[end].Substring(0, equal).Trim() == key)
+                {
+                    return end;
+                }
+            }
+            return -1;
+        }
+
         public static string ReadValue(string path, string section, string key, string value)
         {
             List<string> lines = ReadLines(path);
-            for (int i = FindSection(lines, section) + 1; i > 0 && i < lines.Count && !lines[i].StartsWith("["); i++)
-            {
-                int equal = lines[i].IndexOf('=');
-                if (equal > 0 && lines[i].Substring(0, equal).Trim() == key)
-                {
-                    return lines[i].Substring(equal + 1).Trim();
-                }
-            }
-            return value;
+            int start = FindSection(lines, section), end;
+            int line = start < 0 ? -1 : FindKey(lines, start, key, out end);
+            return line < 0 ? value : lines[line].Substring(lines[line].IndexOf('=') + 1).Trim();
         }
 
         public static void WriteValue(string path, string section, string key, string value)
         {
             List<string> lines = ReadLines(path);
-            int start = FindSection(lines, section);
+            int start = FindSection(lines, section), end;
             if (start < 0)
             {
                 lines.Add("[" + section + "]");
                 start = lines.Count - 1;
             }
-            int i = start + 1;
-            for (; i < lines.Count && !lines[i].StartsWith("["); i++)
+            int line = FindKey(lines, start, key, out end);
+            if (line < 0)
             {
-                int equal = lines[i].IndexOf('=');
-                if (equal > 0 && lines[i].Substring(0, equal).Trim() == key)
-                {
-                    lines[i] = key + "=" + value;
-                    File.WriteAllLines(path, lines, Encoding.UTF8);
-                    return;
-                }
+                lines.Insert(end, key + "=" + value);
             }
-            lines.Insert(i, key + "=" + value);
+            else
+            {
+                lines[line] = key + "=" + value;
+            }
             File.WriteAllLines(path, lines, Encoding.UTF8);
         }
 

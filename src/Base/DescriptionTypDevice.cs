@@ -5,8 +5,8 @@ namespace Base
     {
         /// <summary>Status-strip name of a model, followed by its zone count; 5 is Тлфон_ЭРА.</summary>
         public static readonly string[] NameDevice = { "ГМ2, ШС: ", "ГМ5, ШС: ", "ГМ6, ШС: ", "ГМV3, ШС: ", "КУСТАР-11, ШС: ", "Тлфон ЭРА, ШС: " };
-        /// <summary>Name of a device code that the panel reports (159, 164); the code of a line is its TypeDeviceInputLineGMV2.</summary>
-        public static readonly string[] NameDeviceCode = { "Нет", "ГМ2", "Блок Ключей", "Блок клавиатуры", "Порт Доступа", "Блок Автодозвона", "CA+LAN", "Блок Реле" };
+        /// <summary>Name of the device code the panel reports of itself (159); a line's code (164) is its TypeDeviceInputLineGMV2, named by NameInputLine.</summary>
+        public static readonly string[] NameDeviceCode = { "Нет", "ГМ2" };
         public static readonly int[] SpedComPort = { 9600, 19200, 38400, 57600, 115200 };
         /// <summary>Channels of an auto-call phone; the last one means none.</summary>
         public static readonly string[] NameKanalDeviceAutamaticCall = { "Голос", "SMS", "Голос+SMS", "Нет" };

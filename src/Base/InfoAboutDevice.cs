@@ -33,12 +33,13 @@ namespace Base
 
         public static string GetNameDeviceText()
         {
-            return GetNameDeviceCode(m_Info.nCodeDevice);
+            return GetName(DescriptionTypDevice.NameDeviceCode, m_Info.nCodeDevice);
         }
 
-        public static string GetNameDeviceCode(int code)
+        /// <summary>The name of a device code in a table of names, or the code itself.</summary>
+        public static string GetName(string[] names, int code)
         {
-            return code >= 0 && code < DescriptionTypDevice.NameDeviceCode.Length ? DescriptionTypDevice.NameDeviceCode[code] : "Код " + code;
+            return code >= 0 && code < names.Length ? names[code] : "Код " + code;
         }
 
         public static TypeDeviceSoft GetNameTypeDevice()

@@ -14,34 +14,18 @@ namespace BaseWinForm
         public readonly object lockerInterfice = new object();
         public bool m_StopProramm;
 
-        static void Run(Control control, Action action)
-        {
-            if (control == null || control.IsDisposed)
-            {
-                return;
-            }
-            if (control.InvokeRequired)
-            {
-                control.BeginInvoke(action);
-            }
-            else
-            {
-                action();
-            }
-        }
-
         /// <summary>Colours the port list by the state of the link.</summary>
         public void LightListComPort(Form form, ToolStripComboBox combo, LightComPort light)
         {
             Color color = light == LightComPort.GREN_LIGHT ? Color.LightGreen : light == LightComPort.RED_LIGHT ? Color.Salmon
                 : light == LightComPort.GREY_LIGHT || light == LightComPort.Connect ? Color.LightGray : SystemColors.Window;
-            Run(form, () => combo.BackColor = color);
+            CData.RunOnUi(form, () => combo.BackColor = color);
         }
 
         /// <summary>Shows the device text in the first label of the status strip.</summary>
         public void SetTextToolStripStatus(StatusStrip strip, string text, TypeDeviceGM type)
         {
-            Run(strip, () => strip.Items["toolStripStatusLabel1"].Text = text);
+            CData.RunOnUi(strip, () => strip.Items["toolStripStatusLabel1"].Text = text);
         }
 
         /// <summary>
@@ -52,7 +36,7 @@ namespace BaseWinForm
         public void SetActionControlButton(ToolStrip strip, TypWindows window, bool bEnable, object more = null, TypeActionForControl action = TypeActionForControl.Empty, object more2 = null, object more3 = null, object more4 = null)
         {
             bool start = window == TypWindows.Form1 || window == TypWindows.Form2 || window == TypWindows.ToolStrip || window == TypWindows.STATUSSTRIP;
-            Run(strip, () =>
+            CData.RunOnUi(strip, () =>
             {
                 foreach (ToolStripItem item in strip.Items)
                 {
@@ -68,7 +52,7 @@ namespace BaseWinForm
         /// <summary>One step of a progress dialog.</summary>
         public void DialogForm(Form dialog, StatusDialog status, string text, Button button = null, ProgressBar bar = null, Label label = null)
         {
-            Run(dialog, () =>
+            CData.RunOnUi(dialog, () =>
             {
                 switch (status)
                 {
@@ -98,7 +82,7 @@ namespace BaseWinForm
         /// <summary>Adds the nodes of the auto-call block (GSM phones, SMS texts) unless they are there.</summary>
         public void AddItemsModulAutoCall(TreeView tree, int nImageIndex)
         {
-            Run(tree, () =>
+            CData.RunOnUi(tree, () =>
             {
                 foreach (TreeNode node in tree.Nodes)
                 {
