@@ -75,10 +75,10 @@ namespace Программатор_ГМ2
             }
 
             string[] nodes = { "Линии связи", "Параметры ШС", "Разделы", "Реле", "Электронные ключи", "Ключи Touch Memory", "Порты доступа", "Задержки", "Клавиатуры" };
-            TypeForums[] forums = { TypeForums.GMMAIN, TypeForums.BlockBPO_GM, TypeForums.Shleif_GM, TypeForums.ShRelay_GM, TypeForums.ShKey_GM, TypeForums.KeyTM_GM, TypeForums.DopolnitKeyTM_GM, TypeForums.Delay_GM, TypeForums.Key_GM };
+            // The nodes follow TypeForums, GMMAIN to Key_GM.
             for (int i = 0; i < nodes.Length; i++)
             {
-                treeView1.Nodes.Add(new TreeNode(nodes[i], i + 1, i + 1) { Tag = forums[i] });
+                treeView1.Nodes.Add(new TreeNode(nodes[i], i + 1, i + 1) { Tag = (TypeForums)i });
             }
 
             CReadAndSaveConfig config = new CReadAndSaveConfig();
