@@ -220,10 +220,15 @@ namespace Программатор_ГМ2
                     State.ResetDefaultState(this.m_eManualTypeDeviceGM);
                     State.lShowRecord = 0L;
                     this.CheckAllowGSM();
-                    // Скала_22 without GSM sets m_nMaxRowsSaveOrLoadConfig to 0x9f (159).
+                    // Скала_22 without GSM sets m_nMaxRowsSaveOrLoadConfig to 0x9f (159), any other
+                    // configuration to 0xf7 (247).
                     if ((this.m_eManualTypeDeviceGM == TypeDeviceGM.Скала_22) && !this.Data.IsCheckGSMDevice(this.m_eManualTypeDeviceGM))
                     {
                         this.m_nMaxRowsSaveOrLoadConfig = 0x9f;
+                    }
+                    else
+                    {
+                        this.m_nMaxRowsSaveOrLoadConfig = 0xf7;
                     }
                     this.UpdateStatusRelay();
                     this.UpdateStatusKey();
@@ -498,6 +503,7 @@ namespace Программатор_ГМ2
                 {
                     State.lAdrressRecord = 0L;
                     State.lShowRecord = 0L;
+                    State.bMessageError = false;
                     this.LogDialog = new DialogLog();
                     this.LogDialog.progressBar1.Maximum = 0x3ff;
                     this.LogDialog.progressBar1.Step = 1;
@@ -922,6 +928,7 @@ namespace Программатор_ГМ2
                     this.ReadConfig.TopMost = true;
                     this.ReadConfig.Text = "Сохранение настроек";
                     this.ReadConfig.Show();
+                    State.offsetForSaveKey = 0;
                     this.Data.ClearFindKeyTm();
                     State.nNumberSh = 40;
                     State.bSetNumberSh = true;

@@ -138,7 +138,7 @@ namespace Программатор_ГМ2 {
             }
             System.Diagnostics.Process myProcess = new System.Diagnostics.Process();
             myProcess.StartInfo.FileName = State.strPath_Direct + "Help\\hh.exe";
-            myProcess.StartInfo.Arguments = State.strPath_Direct + "Help\\GMV2.chm";
+            myProcess.StartInfo.Arguments = "\"" + State.strPath_Direct + "Help\\GMV2.chm\"";
             myProcess.Start();
         }
 

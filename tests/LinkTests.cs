@@ -45,6 +45,24 @@ namespace Tests
         }
 
         [Fact]
+        public void ConnectOpensThePortTheListShowsWhenAPortAppearsLater()
+        {
+            // A port that sorts before the panel's appears after the list was filled.
+            System.Diagnostics.Process.Start("ln", "-s /dev/null /dev/ttyUSB0").WaitForExit();
+            try
+            {
+                Ui.Connect(form);
+                Assert.Equal("/dev/ttyUSB9", Ui.Run(() => ((System.IO.Ports.SerialPort)Ui.Field(form, "serialPort1")).PortName));
+                Assert.NotNull(Ui.AnswerForm<CDialogEinlesenKonfig>(DialogResult.Cancel, 10));
+            }
+            finally
+            {
+                System.IO.File.Delete("/dev/ttyUSB0");
+                Ui.Disconnect(form);
+            }
+        }
+
+        [Fact]
         public void SilentPanelTurnsTheIndicatorRed()
         {
             Ui.Connect(form);

@@ -50,6 +50,15 @@ namespace Tests
         }
 
         [Fact]
+        public void SecondLogReadGivesTheSameEvents()
+        {
+            ReadLog();
+            string[] first = Ui.Run(() => Log().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[1].Value + " " + r.Cells[3].Value).ToArray());
+            ReadLog();
+            Assert.Equal(first, Ui.Run(() => Log().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[1].Value + " " + r.Cells[3].Value).ToArray()));
+        }
+
+        [Fact]
         public void CancelledLogReadStops()
         {
             Ui.Run(() =>
@@ -75,6 +84,8 @@ namespace Tests
             System.Threading.Thread.Sleep(3000);
             var viewers = System.Diagnostics.Process.GetProcesses().Where(p => { try { return File.ReadAllText("/proc/" + p.Id + "/cmdline").Contains("hh.exe"); } catch { return false; } }).ToList();
             Assert.Single(viewers);
+            // The viewer is given the help file whole.
+            Assert.EndsWith("Help\\GMV2.chm\0", File.ReadAllText("/proc/" + viewers[0].Id + "/cmdline"));
             viewers[0].Kill();
         }
     }

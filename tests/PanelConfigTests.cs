@@ -99,6 +99,29 @@ namespace Tests
         }
 
         [Fact]
+        public void AutoCallBlockWrittenAfterAConfigurationWithoutItComesBack()
+        {
+            Ui.Run(() => Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty));
+            Finished(form.ReadConfig, 120);
+            Ui.Run(() =>
+            {
+                ChooseLine(4, "Блок Автодозвона");
+                Grid(12).Rows[0].Cells[0].Value = new Telefon("89001234567");
+                Grid(13).Rows[4].Cells[0].Value = "Пожар";
+                Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
+            });
+            Assert.Equal("Настройки сохранены\nПерезагрузка прибора", Finished(form.ReadConfig, 120));
+            Ui.Run(() =>
+            {
+                form.Data.DefaultDevice(ref form.Data, ref form.ListDataGrid, ref form.ListData, form.m_eManualTypeDeviceGM);
+                Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty);
+            });
+            Assert.Equal("Настройки прочитаны", Finished(form.ReadConfig, 60));
+            Assert.Equal("89001234567", Ui.Run(() => Grid(12).Rows[0].Cells[0].Value.ToString()));
+            Assert.Equal("Пожар", Ui.Run(() => Grid(13).Rows[4].Cells[0].Value));
+        }
+
+        [Fact]
         public void KeyRemovedFromTheGridIsDeletedFromThePanel()
         {
             Ui.Run(() =>
@@ -126,8 +149,10 @@ namespace Tests
         }
 
         [Fact]
-        public void BpoSaveThenFactoryResetPutsThePanelBackAtItsDefaults()
+        public void BpoSaveAfterAReadThenFactoryResetPutsThePanelBackAtItsDefaults()
         {
+            Ui.Run(() => Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty));
+            Finished(form.ReadConfig, 60);
             Ui.Run(() =>
             {
                 SetZoneType(5, TypeShDevice.FIRE);

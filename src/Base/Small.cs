@@ -21,17 +21,19 @@ namespace Base
         /// <summary>Acknowledge: 170, 0, 50, sequence, 1, 128, crc.</summary>
         public byte[] ArrayOk = { 170, 0, 50, 0, 1, 128, 0 };
 
-        public static string[] GetPortNames()
+        /// <summary>The ports listed last, which GetNameComPort indexes as the port combo shows them.</summary>
+        string[] m_Names = new string[0];
+
+        public string[] GetPortNames()
         {
-            string[] names = SerialPort.GetPortNames();
-            Array.Sort(names, StringComparer.Ordinal);
-            return names;
+            m_Names = SerialPort.GetPortNames();
+            Array.Sort(m_Names, StringComparer.Ordinal);
+            return m_Names;
         }
 
         public string GetNameComPort(int index)
         {
-            string[] names = GetPortNames();
-            return index >= 0 && index < names.Length ? names[index] : null;
+            return index >= 0 && index < m_Names.Length ? m_Names[index] : null;
         }
     }
 
