@@ -10,8 +10,6 @@ namespace PassportEditControl
 
         private string m_Number = string.Empty;
 
-        public Passport() { }
-
         public Passport(string number)
         {
             Number = number;

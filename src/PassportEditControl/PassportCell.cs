@@ -1,4 +1,4 @@
-// PassportCell and PassportColumn: DataGridView cell and column holding a Passport, edited with PassportEdit.
+// PassportCell: DataGridView cell holding a Passport, edited with PassportEdit.
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -72,23 +72,6 @@ namespace PassportEditControl
             } finally {
                 edit.IgnoreChanges = false;
                 edit.EditingControlValueChanged = false;
-            }
-        }
-    }
-
-    /// <summary>A column whose cells are PassportCell.</summary>
-    public class PassportColumn : DataGridViewColumn
-    {
-        public PassportColumn() : base(new PassportCell()) { }
-
-        public override DataGridViewCell CellTemplate
-        {
-            get { return base.CellTemplate; }
-            set {
-                if (value != null && !(value is PassportCell)) {
-                    throw new InvalidCastException("The cell template must be a PassportCell.");
-                }
-                base.CellTemplate = value;
             }
         }
     }

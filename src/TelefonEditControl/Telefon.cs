@@ -6,8 +6,6 @@ namespace TelefonEditControl
     {
         private string m_Number = string.Empty;
 
-        public Telefon() { }
-
         public Telefon(string number)
         {
             Number = number;

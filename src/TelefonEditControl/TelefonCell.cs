@@ -1,4 +1,4 @@
-// TelefonCell and TelefonColumn: DataGridView cell and column holding a Telefon, edited with TelefontEdit.
+// TelefonCell: DataGridView cell holding a Telefon, edited with TelefontEdit.
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
@@ -58,23 +58,6 @@ namespace TelefonEditControl
             } finally {
                 edit.IgnoreChanges = false;
                 edit.EditingControlValueChanged = false;
-            }
-        }
-    }
-
-    /// <summary>A column whose cells are TelefonCell.</summary>
-    public class TelefonColumn : DataGridViewColumn
-    {
-        public TelefonColumn() : base(new TelefonCell()) { }
-
-        public override DataGridViewCell CellTemplate
-        {
-            get { return base.CellTemplate; }
-            set {
-                if (value != null && !(value is TelefonCell)) {
-                    throw new InvalidCastException("The cell template must be a TelefonCell.");
-                }
-                base.CellTemplate = value;
             }
         }
     }

@@ -10,18 +10,12 @@ namespace TelefonEditControl
         // Sizes of the digit groups from the left: 8-900-123-45-67. Extra digits go on in pairs.
         private static readonly int[] s_Groups = { 1, 3, 3, 2, 2 };
 
-        private Telefon m_Telefon;
-
         /// <summary>Set by the cell while it loads the editor, so the load is not taken as a change.</summary>
         internal bool IgnoreChanges;
-
-        /// <summary>The Telefon the editor was last bound to (may be null).</summary>
-        public Telefon Telefon { get { return m_Telefon; } }
 
         /// <summary>Binds the editor to a Telefon; an empty editor shows its number.</summary>
         public void SetupControls(Telefon telefon)
         {
-            m_Telefon = telefon;
             if (telefon != null && string.IsNullOrEmpty(Text)) {
                 Text = telefon.Number;
             }

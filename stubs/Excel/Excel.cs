@@ -1,7 +1,7 @@
 // A stand-in for Excel, for machines that do not have it. It offers only the few members the
 // program uses: cells are kept in memory, and when the application is made visible the
 // workbook's first sheet is written as a CSV file (Excel_<yyyyMMdd_HHmmss_fff>.csv, UTF-8,
-// ';'-separated) next to the running program, where the user can open it. SavedPath tells where.
+// ';'-separated) next to the running program, where the user can open it.
 namespace Microsoft.Office.Interop.Excel
 {
     using System;
@@ -20,9 +20,6 @@ namespace Microsoft.Office.Interop.Excel
         /// <summary>Whether the user is in control; kept but has no effect.</summary>
         public bool UserControl { get; set; }
 
-        /// <summary>Full path of the last CSV written, or null if none was written yet.</summary>
-        public string SavedPath { get; private set; }
-
         /// <summary>Setting true writes the newest workbook's first sheet as CSV.</summary>
         public bool Visible
         {
@@ -30,7 +27,7 @@ namespace Microsoft.Office.Interop.Excel
             set
             {
                 visible = value;
-                if (value && Workbooks.Count > 0) SavedPath = Workbooks.Last.Save();
+                if (value && Workbooks.Count > 0) Workbooks.Last.Save();
             }
         }
     }
