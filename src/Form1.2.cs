@@ -152,6 +152,8 @@ namespace Программатор_ГМ2
             string txt = DescriptionTypDevice.NameDevice[num2] + InfoAboutDevice.GetCountSH().ToString();
             this.Control.SetTextToolStripStatus(Hwnd.m_StatusStrip, txt, this.m_eManualTypeDeviceGM);
             TreeNode topNode = this.treeView1.TopNode;
+            // Selecting again shows the top node's grid also when it was selected already.
+            this.treeView1.SelectedNode = null;
             this.treeView1.SelectedNode = topNode;
             this.treeView1.Select();
         }

@@ -637,7 +637,7 @@ namespace Программатор_ГМ2 {
                     }
                 }
                 ListData[2] = ListData[2] + count;
-                DataGridViewCell view = dataGridView3.Rows[0].Cells[m_ColumnIndex];
+                DataGridViewCell view = dataGridView3.Rows[RowIndex - 1].Cells[m_ColumnIndex];
                 // The switch reads the change, not the total. A value such as 12, or any negative
                 // one, falls to the default case.
                 switch (count) {

@@ -64,15 +64,9 @@ namespace Программатор_ГМ2
             Hwnd.m_StatusStrip = statusStrip1;
             toolStripComboBox1.Items.AddRange(Port.GetPortNames());
 
-            ListDataGrid.AddRange(new[] { dataGridView1, dataGridView2, dataGridView4, dataGridView5, dataGridView6, dataGridView7, dataGridView8, dataGridView9, dataGridView10, dataGridView11, dataGridView12, dataGridView13, dataGridView14 });
+            ListDataGrid.AddRange(new[] { dataGridView1, dataGridView3, dataGridView4, dataGridView5, dataGridView6, dataGridView7, dataGridView8, dataGridView9, dataGridView10, dataGridView11, dataGridView12, dataGridView13, dataGridView14 });
             Data.DefaultDevice(ref Data, ref ListDataGrid, ref ListData, m_eManualTypeDeviceGM);
-            dataGridView3.Columns.Add(new DataGridViewComboBoxColumn { HeaderText = "Модуль реле", DataSource = DescriptionTypDevice.NameRelayModule, Width = 160 });
-            dataGridView3.Rows.Add(30);
-            for (int i = 0; i < 30; i++)
-            {
-                dataGridView3.Rows[i].HeaderCell.Value = "Линия " + (i + 1);
-                dataGridView3.Rows[i].Cells[0].Value = DescriptionTypDevice.NameRelayModule[3];
-            }
+            Data.DefaultLog(dataGridView2);
 
             string[] nodes = { "Линии связи", "Параметры ШС", "Разделы", "Реле", "Электронные ключи", "Ключи Touch Memory", "Порты доступа", "Задержки", "Клавиатуры" };
             // The nodes follow TypeForums, GMMAIN to Key_GM.
@@ -134,6 +128,41 @@ namespace Программатор_ГМ2
             m_bUpdateAccess = true;
         }
 
+        /// <summary>Hooks the module combo of a line's relay module to the relay counts, for one edit.</summary>
+        private void dataGridView3_EditingControlShowing(object sender, DataGridViewEditingControlShowingEventArgs e)
+        {
+            ComboBox combo = e.Control as ComboBox;
+            if (combo != null)
+            {
+                combo.SelectionChangeCommitted -= cmbModul_SelectionChangeCommitted;
+                combo.SelectionChangeCommitted += cmbModul_SelectionChangeCommitted;
+            }
+        }
+
+        /// <summary>
+        /// A relay module chosen for a line: the relay counts lose the module it replaces (named by
+        /// the line type with as many relays: LINE_8 4, LINE_12 8, LINE_20 16) and gain the new one.
+        /// </summary>
+        private void cmbModul_SelectionChangeCommitted(object sender, EventArgs e)
+        {
+            DataGridViewCell cell = dataGridView3.CurrentCell;
+            TypeDeviceInputLineGMV2[] replaced = { TypeDeviceInputLineGMV2.LINE_8, TypeDeviceInputLineGMV2.LINE_12, TypeDeviceInputLineGMV2.LINE_20, TypeDeviceInputLineGMV2.NOT_DEFINED };
+            TypeDeviceInputLineGMV2 oldType = replaced[Array.IndexOf(DescriptionTypDevice.NameRelayModule, cell.Value)];
+            string text = Convert.ToString(((ComboBox)sender).SelectedItem);
+            m_ColumnIndex = cell.ColumnIndex;
+            UpdateCountRelay(TypeDeviceInputLineGMV2.NOT_DEFINED, text, false, oldType, cell.RowIndex + 1);
+            cell.Value = text;
+        }
+
+        /// <summary>"Новая конфигурация": the model's defaults, as an open starts from them before it reads a file.</summary>
+        private void toolStripButton2_Click(object sender, EventArgs e)
+        {
+            DefaultConfig();
+            ClearTm();
+            treeView1.SelectedNode = null;
+            treeView1.SelectedNode = treeView1.TopNode;
+        }
+
         /// <summary>Commits the edit of every grid.</summary>
         public void EndEditDataGride()
         {
@@ -141,12 +170,11 @@ namespace Программатор_ГМ2
             {
                 grid.EndEdit();
             }
-            dataGridView3.EndEdit();
         }
 
         /// <summary>
         /// Counts the input lines by device: [0] key blocks, [1] relay blocks, [2] keyboards, [3] access
-        /// ports; from the line grid's texts, or from the line types.
+        /// ports; from the line grid's texts (the line being edited by its combo's), or from the line types.
         /// </summary>
         private int[] GetChekCountDevice(bool isCounInputLine)
         {
@@ -157,7 +185,9 @@ namespace Программатор_ГМ2
                 TypeDeviceInputLineGMV2 type = Data.GetTypeDeviceInputLine(row);
                 if (isCounInputLine)
                 {
-                    int index = Array.IndexOf(DescriptionTypDevice.NameInputLine, Convert.ToString(dataGridView1.Rows[row].Cells[0].Value));
+                    // The line being edited counts as the type its combo shows.
+                    System.Windows.Forms.Control edit = row == dataGridView1.CurrentCellAddress.Y ? dataGridView1.EditingControl : null;
+                    int index = Array.IndexOf(DescriptionTypDevice.NameInputLine, edit != null ? edit.Text : Convert.ToString(dataGridView1.Rows[row].Cells[0].Value));
                     type = index < 0 ? TypeDeviceInputLineGMV2.Empty : (TypeDeviceInputLineGMV2)index;
                 }
                 int device = Array.IndexOf(types, type);

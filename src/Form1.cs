@@ -15,8 +15,9 @@ namespace Программатор_ГМ2
 			ComboBox comboBox = (ComboBox)sender;
 			try
 			{
-				// Counts are taken before the row is reset, so the limit checks below compare
-				// against totals that already include this row's previous type.
+				// Counts are taken before the row is reset, with the line being edited counted as
+				// the type just chosen in its combo, so the limit checks below compare against
+				// totals that already include this choice.
 				ConvertMassiveDevice = GetChekCountDevice(isCounInputLine: true);
 				int countKeyBlocks = ConvertMassiveDevice[0];
 				int countKeyboards = ConvertMassiveDevice[2];
@@ -175,6 +176,8 @@ namespace Программатор_ГМ2
 						MessageBox.Show("Установленно максимальное количество блоков Реле");
 						dataGridView1.Rows[m_RowIndex].Cells[m_ColumnIndex].Value = "Не используется";
 						comboBox.Text = "Не используется";
+						Data.SetTypeDeviceInputLine(m_RowIndex, TypeDeviceInputLineGMV2.Empty);
+						Data.InitTypeRelayForDevice(m_RowIndex, TypeDeviceInputLineGMV2.Empty);
 					}
 					else if (countRelayBlocks == 0 && freeRelays > 0)
 					{
@@ -415,11 +418,7 @@ namespace Программатор_ГМ2
 			{
 				return;
 			}
-			EndEditDataGride();
-			DeleteItemsModulAutoCall();
-			// The device is reset to defaults before reading so no values from the previous
-			// configuration remain.
-			Data.DefaultDevice(ref Data, ref ListDataGrid, ref ListData, m_eManualTypeDeviceGM);
+			DefaultConfig();
 			m_strSaveName = openFileDialog.FileName;
 			if (tabIndex == 1)
 			{
@@ -446,6 +445,16 @@ namespace Программатор_ГМ2
 					State.bSaveFullConfig = true;
 				}
 			}
+		}
+
+		/// <summary>The configuration of a new file: no auto-call block and the model's defaults.</summary>
+		private void DefaultConfig()
+		{
+			EndEditDataGride();
+			DeleteItemsModulAutoCall();
+			// The device is reset to defaults before reading so no values from the previous
+			// configuration remain.
+			Data.DefaultDevice(ref Data, ref ListDataGrid, ref ListData, m_eManualTypeDeviceGM);
 		}
 
 		private void ReadConfigFile(object form)

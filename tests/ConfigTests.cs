@@ -42,6 +42,19 @@ namespace Tests
             return Ui.Control<DataGridView>(form, "dataGridView" + n);
         }
 
+        /// <summary>Picks an item in a grid's cell combo as the user does: the editing combo, its choice, its closing.</summary>
+        void Pick(int grid, int row, string text)
+        {
+            Ui.Control<TabControl>(form, "tabControl1").SelectedIndex = 1;
+            Grid(grid).CurrentCell = Grid(grid).Rows[row].Cells[0];
+            Grid(grid).BeginEdit(true);
+            ComboBox combo = (ComboBox)Grid(grid).EditingControl;
+            combo.SelectedItem = text;
+            Ui.Call(combo, "OnSelectionChangeCommitted", EventArgs.Empty);
+            Ui.Call(combo, "OnDropDownClosed", EventArgs.Empty);
+            Grid(grid).EndEdit();
+        }
+
         void Click(int grid, string handler, int row, int column)
         {
             Ui.Call(form, handler, Grid(grid), new DataGridViewCellMouseEventArgs(column, row, 1, 1, new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0)));
@@ -92,6 +105,72 @@ namespace Tests
 
                 ChooseLine(5, "Не используется");
                 Assert.Equal(new[] { 0, 3 }, new[] { form.ListData[3], form.ListData[1] });
+            });
+        }
+
+        [Fact]
+        public void FifthKeyBlockIsRefused()
+        {
+            Ui.Run(() =>
+            {
+                for (int row = 1; row < 5; row++)
+                {
+                    ChooseLine(row, "Блок Ключей");
+                }
+                Pick(1, 5, "Блок Ключей");
+                Assert.Equal(TypeDeviceInputLineGMV2.Empty, form.Data.GetTypeDeviceInputLine(5));
+                Assert.Equal(36, form.ListData[4]);
+            });
+            Assert.Contains(Ui.Messages, m => m.Contains("Установленно максимальное количество блоков ключей"));
+        }
+
+        [Fact]
+        public void RefusedRelayBlockLeavesTheLineUnused()
+        {
+            Ui.Run(() =>
+            {
+                for (int row = 1; row < 6; row++)
+                {
+                    ChooseLine(row, "Блок Реле");
+                }
+                Assert.Equal(TypeDeviceInputLineGMV2.Empty, form.Data.GetTypeDeviceInputLine(5));
+                Assert.Equal(0, form.Data.GetTypeRelayForDevice(5).Count());
+                Assert.Equal(35, form.ListData[1]);
+            });
+        }
+
+        [Fact]
+        public void RelayModuleOfALineChangesTheRelayCount()
+        {
+            Ui.Run(() =>
+            {
+                Pick(3, 4, "Модуль 8 реле");
+                Assert.Equal(new[] { 11, 11 }, new[] { form.ListData[1], form.ListData[2] });
+                Pick(3, 4, "Модуль 4 реле");
+                Assert.Equal(7, form.ListData[1]);
+                Assert.Equal("Модуль 4 реле", Grid(3).Rows[4].Cells[0].Value);
+                Assert.Equal("Нет", Grid(3).Rows[0].Cells[0].Value);
+                TreeView tree = Ui.Control<TreeView>(form, "treeView1");
+                tree.SelectedNode = tree.Nodes[3];
+                Assert.True(Grid(6).Columns[6].Visible);
+                Assert.False(Grid(6).Columns[7].Visible);
+            });
+        }
+
+        [Fact]
+        public void NewConfigurationBringsBackTheDefaults()
+        {
+            Ui.Run(() =>
+            {
+                List<string> defaults = Cells(form);
+                Ui.Control<TabControl>(form, "tabControl1").SelectedIndex = 1;
+                ChooseLine(3, "Блок Автодозвона");
+                Grid(4).Rows[20].Cells[2].Value = 15;
+                Ui.Control<TreeView>(form, "treeView1").SelectedNode = Ui.Control<TreeView>(form, "treeView1").Nodes[1];
+                Ui.Call(form, "toolStripButton2_Click", null, EventArgs.Empty);
+                Assert.Equal(defaults, Cells(form));
+                Assert.Equal(9, Ui.Control<TreeView>(form, "treeView1").Nodes.Count);
+                Assert.True(Grid(1).Visible);
             });
         }
 
@@ -171,12 +250,15 @@ namespace Tests
         public void ConfigurationFileGivesBackTheSameGrids()
         {
             string path = Path.Combine(Path.GetTempPath(), "roundtrip.gmv2");
+            File.Delete(path);
             List<string> before = null;
             Ui.Run(() =>
             {
+                Ui.Control<TabControl>(form, "tabControl1").SelectedIndex = 1;
                 ChooseLine(2, "Блок Автодозвона");
                 ChooseLine(3, "Порт Доступа");
                 form.Data.SetTypeKey(1, 4);
+                Grid(3).Rows[6].Cells[0].Value = "Модуль 16 реле";
                 Grid(4).Rows[CData.RowTypeSH].Cells[2].Value = false;
                 Grid(4).Rows[CData.RowTypeSH + 2].Cells[2].Value = true;
                 Grid(4).Rows[20].Cells[2].Value = 15;
@@ -186,17 +268,13 @@ namespace Tests
                 Grid(12).Rows[0].Cells[0].Value = new Telefon("8-900-123");
                 Grid(13).Rows[3].Cells[0].Value = "Тревога ШС2";
                 before = Cells(form);
-                CReadAndSaveConfig config = new CReadAndSaveConfig();
-                config.PathIniFile(path);
-                Ui.Call(form, "SaveConfigFile", config);
-
-                // What toolStripButton3 does once a file is chosen.
-                Ui.Call(form, "DeleteItemsModulAutoCall");
-                form.Data.DefaultDevice(ref form.Data, ref form.ListDataGrid, ref form.ListData, form.m_eManualTypeDeviceGM);
-                Assert.NotEqual(before, Cells(form));
-                Ui.SetField(form, "m_strSaveName", path);
-                form.ReadFile();
+                Ui.AnswerFileDialog(path);
+                Ui.Call(form, "toolStripButton4_Click", null, EventArgs.Empty);
             });
+            Assert.True(Ui.WaitFor(() => File.Exists(path) && !((System.Threading.Thread)Ui.Field(form, "ThSaveConfig")).IsAlive, 10));
+            Ui.AnswerFileDialog(path);
+            Ui.Run(() => Ui.Call(form, "toolStripButton3_Click", null, EventArgs.Empty));
+            Assert.True(Ui.WaitFor(() => Grid(1).Visible, 10));
             Ui.Run(() =>
             {
                 Assert.Equal(before, Cells(form));

@@ -19,7 +19,7 @@ namespace Tests
             return Ui.Control<DataGridView>(form, "dataGridView" + n);
         }
 
-        /// <summary>Every cell of the grids that the panel keeps (not the log, nor the GSM zones).</summary>
+        /// <summary>Every cell of the grids that the panel keeps (not the relay modules, nor the GSM zones).</summary>
         List<string> Cells()
         {
             return Ui.Run(() => form.ListDataGrid.Take(12).SelectMany((g, i) => i == 1 ? Enumerable.Empty<string>() : g.Rows.Cast<DataGridViewRow>()

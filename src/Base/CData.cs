@@ -20,6 +20,7 @@ namespace Base
         public const int RowFlagSH = 1, RowTypeSH = 9, RowTypeKey = 1, RowFlagKey = 11, RowTypeRelay = 1, RowLevelRelay = 8;
 
         List<DataGridView> m_Grids = new List<DataGridView>();
+        DataGridView m_GridLog;
         TypeDeviceInputLineGMV2[] m_TypeLine = new TypeDeviceInputLineGMV2[33];
         int[] m_KeyCount = new int[33], m_RelayCount = new int[33];
         TypeForums m_TypeForum = TypeForums.GMMAIN;
@@ -56,14 +57,8 @@ namespace Base
                 : (DataGridViewCell)new DataGridViewTextBoxCell { Value = c == 1 ? (object)(51 + r) : "0" });
             grids[0].Columns[1].ReadOnly = true;
 
-            Build(grids[1], new[] { "№", "Дата и время", "Код", "Событие", "ШС / линия" }, new string[0], null);
-            grids[1].AllowUserToAddRows = true;
-            grids[1].Columns[1].Width = 130;
-            grids[1].Columns[3].Width = 220;
-            foreach (DataGridViewColumn column in grids[1].Columns)
-            {
-                column.ReadOnly = true;
-            }
+            Build(grids[1], new[] { "Модуль реле" }, Names("Линия ", 30), (r, c) => Combo(DescriptionTypDevice.NameRelayModule, DescriptionTypDevice.NameRelayModule[3]));
+            grids[1].Columns[0].Width = 160;
 
             string[] rowsSH = new string[22];
             for (int r = 0; r < 22; r++)
@@ -128,6 +123,20 @@ namespace Base
             ((DataGridViewTextBoxColumn)grids[11].Columns[0]).MaxInputLength = 14;
 
             Build(grids[12], new[] { "Управление" }, Names("", 31, 0), (r, c) => Check(false));
+        }
+
+        /// <summary>Builds the event log grid, where the records of the panel's log go.</summary>
+        public void DefaultLog(DataGridView grid)
+        {
+            m_GridLog = grid;
+            Build(grid, new[] { "№", "Дата и время", "Код", "Событие", "ШС / линия" }, new string[0], null);
+            grid.AllowUserToAddRows = true;
+            grid.Columns[1].Width = 130;
+            grid.Columns[3].Width = 220;
+            foreach (DataGridViewColumn column in grid.Columns)
+            {
+                column.ReadOnly = true;
+            }
         }
 
         static string[] Names(string prefix, int count, int first = 1)
@@ -659,7 +668,7 @@ namespace Base
                         // 1024 records are taken once.
                         if (frame[4] >= 9 && State.lShowRecord <= 1023)
                         {
-                            AddLogRow(grids[1], frame);
+                            AddLogRow(m_GridLog, frame);
                         }
                         State.bMessageError = true;
                         State.bReadLog = true;
