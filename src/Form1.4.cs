@@ -65,6 +65,10 @@ namespace Программатор_ГМ2
             toolStripComboBox1.Items.AddRange(Port.GetPortNames());
 
             ListDataGrid.AddRange(new[] { dataGridView1, dataGridView3, dataGridView4, dataGridView5, dataGridView6, dataGridView7, dataGridView8, dataGridView9, dataGridView10, dataGridView11, dataGridView12, dataGridView13, dataGridView14 });
+            if (m_eManualTypeDeviceGM == TypeDeviceGM.GM6)
+            {
+                ListDataGrid.Add(dataGridView15);
+            }
             Data.DefaultDevice(ref Data, ref ListDataGrid, ref ListData, m_eManualTypeDeviceGM);
             Data.DefaultLog(dataGridView2);
 
@@ -73,6 +77,11 @@ namespace Программатор_ГМ2
             for (int i = 0; i < nodes.Length; i++)
             {
                 treeView1.Nodes.Add(new TreeNode(nodes[i], i + 1, i + 1) { Tag = (TypeForums)i });
+            }
+            // KUSTAR_11 has a tenth base node (DeleteItemsModulAutoCall counts 10 + 2 there).
+            if (m_eManualTypeDeviceGM == TypeDeviceGM.KUSTAR_11)
+            {
+                treeView1.Nodes.Add(new TreeNode("Зоны GSM", 10, 10) { Tag = TypeForums.ShGSM_GM });
             }
 
             CReadAndSaveConfig config = new CReadAndSaveConfig();
@@ -109,6 +118,7 @@ namespace Программатор_ГМ2
                 grids[i].Visible = i == (int)forum;
             }
             dataGridView3.Visible = forum == TypeForums.GMMAIN;
+            dataGridView15.Visible = forum == TypeForums.Sms_GM && ListDataGrid.Contains(dataGridView15);
             Data.SetTypeForum(forum);
             toolStripButton12_Click(null, null);
         }

@@ -27,14 +27,9 @@ namespace Tests
             Ui.Close(form);
         }
 
-        /// <summary>Chooses a type in the combo of an input line, as the grid's editing combo does.</summary>
         void ChooseLine(int row, string text)
         {
-            Ui.SetField(form, "m_RowIndex", row);
-            Ui.SetField(form, "m_ColumnIndex", 0);
-            Ui.SetField(form, "m_bUpdateAccess", true);
-            ComboBox combo = new ComboBox { Text = text };
-            Ui.Call(form, "cmb_DropDownClosed1", combo, EventArgs.Empty);
+            Ui.ChooseLine(form, row, text);
         }
 
         DataGridView Grid(int n)
@@ -86,6 +81,31 @@ namespace Tests
                 Assert.Equal(9, tree.Nodes.Count);
             });
             Assert.Contains(Ui.Messages, m => m.Contains("Максимальное количество 'Блоков Автодозвона'"));
+        }
+
+        [Fact]
+        public void Kustar11AutoCallBlockGoesWithItsNodesAndPhone()
+        {
+            Ui.WriteConfig("TypeDevice=KUSTAR_11");
+            Form1 kustar = Ui.NewForm();
+            try
+            {
+                Ui.Run(() =>
+                {
+                    TreeView tree = Ui.Control<TreeView>(kustar, "treeView1");
+                    Ui.ChooseLine(kustar, 3, "Блок Автодозвона");
+                    Assert.Equal(12, tree.Nodes.Count);
+                    Ui.Control<DataGridView>(kustar, "dataGridView12").Rows[0].Cells[0].Value = new Telefon("89001234567");
+                    Ui.ChooseLine(kustar, 3, "Не используется");
+                    Assert.Equal(10, tree.Nodes.Count);
+                    Assert.Equal(TypeForums.ShGSM_GM, tree.Nodes[9].Tag);
+                    Assert.Null(Ui.Control<DataGridView>(kustar, "dataGridView12").Rows[0].Cells[0].Value);
+                });
+            }
+            finally
+            {
+                Ui.Close(kustar);
+            }
         }
 
         [Fact]

@@ -14,26 +14,6 @@ namespace Tests
     [Collection("ui")]
     public class PanelConfigTests : ConnectedForm
     {
-        DataGridView Grid(int n)
-        {
-            return Ui.Control<DataGridView>(form, "dataGridView" + n);
-        }
-
-        /// <summary>Every cell of the grids that the panel keeps (not the relay modules, nor the GSM zones).</summary>
-        List<string> Cells()
-        {
-            return Ui.Run(() => form.ListDataGrid.Take(12).SelectMany((g, i) => i == 1 ? Enumerable.Empty<string>() : g.Rows.Cast<DataGridViewRow>()
-                .SelectMany(r => r.Cells.Cast<DataGridViewCell>().Select(c => i + ":" + c.RowIndex + ":" + c.ColumnIndex + "=" + c.Value))).ToList());
-        }
-
-        void ChooseLine(int row, string text)
-        {
-            Ui.SetField(form, "m_RowIndex", row);
-            Ui.SetField(form, "m_ColumnIndex", 0);
-            Ui.SetField(form, "m_bUpdateAccess", true);
-            Ui.Call(form, "cmb_DropDownClosed1", new ComboBox { Text = text }, EventArgs.Empty);
-        }
-
         void SetZoneType(int zone, TypeShDevice type)
         {
             for (int i = 0; i < 10; i++)
@@ -41,13 +21,6 @@ namespace Tests
                 Grid(4).Rows[CData.RowTypeSH + i].Cells[zone].Value = i == (int)type;
             }
             Grid(4).Rows[0].Cells[zone].Value = form.Data.GetTypeSHTextReduction(zone);
-        }
-
-        string Finished(Form dialog, int seconds)
-        {
-            Ui.WaitFor(() => !State.bSaveConfig && !State.bSaveConfigDelay && !State.bSaveKeyTM && !State.bGetKeyFromDevice && !State.bResstDevice
-                && !State.bLoadConfig && !State.bLoadKeyTM && !State.bSaveBPO && !State.bSaveBPOTM && !State.bGetKeyFromBPODevice, seconds);
-            return Ui.Run(() => ((DialogMessage)dialog).label1.Text);
         }
 
         [Fact]
@@ -183,6 +156,38 @@ namespace Tests
             Ui.Run(() => Ui.Call(form, "toolStripButton11_Click", null, EventArgs.Empty));
             Assert.True(Ui.WaitFor(() => !State.bSetTimeDevice && !State.bCloseDlgTime && !form.ReadConfig.Visible, 10));
             Assert.True(Ui.WaitFor(() => Ui.Control<StatusStrip>(form, "statusStrip1").Items["toolStripStatusLabel2"].Text.StartsWith(DateTime.Now.ToString("dd.MM.yyyy HH:mm")), 5));
+        }
+    }
+
+    [Collection("ui")]
+    public class Gm6Tests : ConnectedForm
+    {
+        public Gm6Tests() : base("TypeDevice=GM6")
+        {
+        }
+
+        [Fact]
+        public void Gm6ConfigurationWrittenToThePanelComesBackTheSame()
+        {
+            Ui.Run(() =>
+            {
+                ChooseLine(4, "Блок Автодозвона");
+                Grid(12).Rows[0].Cells[0].Value = new Telefon("89001234567");
+                Grid(12).Rows[35 + 7].Cells[0].Value = true;
+                Grid(12).Rows[44 + 1].Cells[0].Value = true;
+                Grid(13).Rows[0].Cells[0].Value = "ОК";
+                Grid(13).Rows[1].Cells[0].Value = "250";
+                Grid(13).Rows[2].Cells[0].Value = "7";
+                Grid(15).Rows[0].Cells[0].Value = "Пожар ШС1";
+                Grid(15).Rows[30].Cells[0].Value = "Тест";
+                Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
+            });
+            Assert.Equal("Настройки сохранены\nПерезагрузка прибора", Finished(form.ReadConfig, 120));
+            List<string> written = Cells();
+            Ui.Run(() => Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty));
+            Assert.Equal("Настройки прочитаны", Finished(form.ReadConfig, 120));
+            Assert.Equal(written, Cells());
+            Assert.Contains("13:30:0=Тест", written);
         }
     }
 }

@@ -7,6 +7,8 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Base;
+using BaseWinForm;
 using Программатор_ГМ2;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -201,6 +203,15 @@ namespace Tests
             return parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));
         }
 
+        /// <summary>Chooses a type in the combo of an input line, as the grid's editing combo does.</summary>
+        public static void ChooseLine(Form1 form, int row, string text)
+        {
+            SetField(form, "m_RowIndex", row);
+            SetField(form, "m_ColumnIndex", 0);
+            SetField(form, "m_bUpdateAccess", true);
+            Call(form, "cmb_DropDownClosed1", new ComboBox { Text = text }, EventArgs.Empty);
+        }
+
         /// <summary>Config.ini beside the program under test, with the given [Setting] lines.</summary>
         public static string WriteConfig(params string[] settings)
         {
@@ -215,13 +226,38 @@ namespace Tests
     {
         protected readonly Form1 form;
 
-        protected ConnectedForm()
+        protected ConnectedForm(params string[] settings)
         {
-            Ui.WriteConfig();
+            Ui.WriteConfig(settings);
             Ui.Panel("");
             form = Ui.NewForm();
             Ui.Connect(form);
             Ui.AnswerForm<BaseWinForm.CDialogEinlesenKonfig>(DialogResult.Cancel, 10);
+        }
+
+        protected DataGridView Grid(int n)
+        {
+            return Ui.Control<DataGridView>(form, "dataGridView" + n);
+        }
+
+        /// <summary>Every cell of the grids that the panel keeps (not the relay modules, nor the GSM zones).</summary>
+        protected List<string> Cells()
+        {
+            return Ui.Run(() => form.ListDataGrid.SelectMany((g, i) => i == 1 || i == 12 ? Enumerable.Empty<string>() : g.Rows.Cast<DataGridViewRow>()
+                .SelectMany(r => r.Cells.Cast<DataGridViewCell>().Select(c => i + ":" + c.RowIndex + ":" + c.ColumnIndex + "=" + c.Value))).ToList());
+        }
+
+        protected void ChooseLine(int row, string text)
+        {
+            Ui.ChooseLine(form, row, text);
+        }
+
+        /// <summary>Waits for the operation to end and gives the last text of its dialog.</summary>
+        protected string Finished(Form dialog, int seconds)
+        {
+            Ui.WaitFor(() => !State.bSaveConfig && !State.bSaveConfigDelay && !State.bSaveKeyTM && !State.bGetKeyFromDevice && !State.bResstDevice
+                && !State.bLoadConfig && !State.bLoadConfigDelay && !State.bLoadKeyTM && !State.bLoadKeyTMDelay && !State.bSaveBPO && !State.bSaveBPOTM && !State.bGetKeyFromBPODevice, seconds);
+            return Ui.Run(() => ((DialogMessage)dialog).label1.Text);
         }
 
         public void Dispose()

@@ -100,7 +100,9 @@ namespace Base
 
             Build(grids[9], Names("Линия ", 31, 0), zones, (r, c) => Check(false));
 
-            string[] rowsPhone = new string[72];
+            // GM6 holds an extra flag in row 35 + 7, so its second zone group moves down by two.
+            int offset = State.m_nOffsetCountSettingGSMV3 = type == TypeDeviceGM.GM6 ? 2 : 0;
+            string[] rowsPhone = new string[72 + offset];
             rowsPhone[0] = "Телефон";
             for (int i = 1; i < 4; i++)
             {
@@ -109,18 +111,40 @@ namespace Base
             rowsPhone[4] = "Все ШС: извещение";
             Array.Copy(zones, 0, rowsPhone, 5, 30);
             Array.Copy(DescriptionTypDevice.NameFlagSMS, 0, rowsPhone, 35, 6);
-            rowsPhone[41] = "Все ШС: управление";
-            Array.Copy(zones, 0, rowsPhone, 42, 30);
+            rowsPhone[41 + offset] = "Все ШС: управление";
+            Array.Copy(zones, 0, rowsPhone, 42 + offset, 30);
+            if (offset > 0)
+            {
+                rowsPhone[35 + 7] = "Доп. функция канала";
+            }
             string noKanal = DescriptionTypDevice.NameKanalDeviceAutamaticCall[DescriptionTypDevice.NameKanalDeviceAutamaticCall.Length - 1];
             Build(grids[10], Names("Телефон ", 8), rowsPhone, (r, c) => r == 0 ? new TelefonCell()
                 : r < 4 ? Combo(DescriptionTypDevice.NameKanalDeviceAutamaticCall, noKanal) : Check(false, r != 0));
+            // Row 41 of GM6 lies between the SMS flags and the extra flag, and nothing reads it.
+            grids[10].Rows[41].Visible = offset == 0;
 
-            string[] rowsSms = new string[33];
+            // Row 2 is a number on GM6 (its texts are in grids[13]) and on KUSTAR_11 (0 to 30).
+            string[] rowsSms = new string[type == TypeDeviceGM.GM6 ? 3 : 33];
             rowsSms[0] = "Текст SMS лимита";
             rowsSms[1] = "Порог лимита";
-            Array.Copy(Names("Текст SMS ", 31), 0, rowsSms, 2, 31);
-            Build(grids[11], new[] { "Значение" }, rowsSms, (r, c) => Text(string.Empty, false));
+            Array.Copy(Names("Текст SMS ", rowsSms.Length - 2), 0, rowsSms, 2, rowsSms.Length - 2);
+            if (type == TypeDeviceGM.GM6)
+            {
+                rowsSms[2] = "Сброс количества всех SMS";
+            }
+            else if (type == TypeDeviceGM.KUSTAR_11)
+            {
+                rowsSms[2] = "Число (0-30)";
+                Array.Copy(Names("Текст SMS ", 30), 0, rowsSms, 3, 30);
+            }
+            bool number = type == TypeDeviceGM.GM6 || type == TypeDeviceGM.KUSTAR_11;
+            Build(grids[11], new[] { "Значение" }, rowsSms, (r, c) => Text(r == 2 && number ? "0" : string.Empty, false));
             ((DataGridViewTextBoxColumn)grids[11].Columns[0]).MaxInputLength = 14;
+            if (grids.Count > 13)
+            {
+                Build(grids[13], new[] { "Значение" }, Names("Текст SMS ", 31), (r, c) => Text(string.Empty, false));
+                ((DataGridViewTextBoxColumn)grids[13].Columns[0]).MaxInputLength = 14;
+            }
 
             Build(grids[12], new[] { "Управление" }, Names("", 31, 0), (r, c) => Check(false));
         }
@@ -651,7 +675,7 @@ namespace Base
                         {
                             byte[] record = new byte[16];
                             Array.Copy(frame, 7, record, 0, 16);
-                            DecodeRecord(frame[6], record, grids, listData);
+                            DecodeRecord(frame[6], record, grids, listData, type);
                         }
                         State.nNumberSh = frame[6] == 40 ? 0 : frame[6] == 39 ? 41 : frame[6] + 1;
                         State.lShowRecord++;
@@ -797,7 +821,7 @@ namespace Base
         /// Puts one record (the 16 bytes that frame bytes 7 to 22 of its 140 write carry) back into
         /// the grids: the inverse of the record encoding of the save.
         /// </summary>
-        void DecodeRecord(int n, byte[] b, List<DataGridView> grids, int[] listData)
+        void DecodeRecord(int n, byte[] b, List<DataGridView> grids, int[] listData, TypeDeviceGM type)
         {
             if (n == 127)
             {
@@ -905,15 +929,28 @@ namespace Base
                 SetGroups(grid, phone, second, b, 8);
                 grid.Rows[4].Cells[phone].Value = b[4] == 255 && b[5] == 255 && b[6] == 255 && (b[7] & 0x3F) == 0x3F;
                 grid.Rows[second - 1].Cells[phone].Value = b[8] == 255 && b[9] == 255 && b[10] == 255 && (b[11] & 0x3F) == 0x3F;
+                if (type == TypeDeviceGM.GM6)
+                {
+                    grid.Rows[35 + 7].Cells[phone].Value = (b[12] & 0x80) != 0;
+                }
             }
             else if (n == 216)
             {
                 grids[11].Rows[1].Cells[0].Value = (b[0] + b[1] * 256).ToString();
-                grids[11].Rows[0].Cells[0].Value = GetText(b, 2, Encoding.GetEncoding(1251));
+                // On GM6 the reset count of all SMS takes the text's third byte.
+                byte[] text = (byte[])b.Clone();
+                if (type == TypeDeviceGM.GM6)
+                {
+                    grids[11].Rows[2].Cells[0].Value = b[4].ToString();
+                    text[4] = 0;
+                }
+                grids[11].Rows[0].Cells[0].Value = GetText(text, 2, Encoding.GetEncoding(1251));
             }
             else if (n >= 217 && n < 248)
             {
-                grids[11].Rows[n - 215].Cells[0].Value = GetText(b, 0, Encoding.GetEncoding(1251));
+                // GM6 keeps its special SMS texts in grids[13], from row 0.
+                bool gm6 = type == TypeDeviceGM.GM6;
+                grids[gm6 ? 13 : 11].Rows[n - (gm6 ? 217 : 215)].Cells[0].Value = GetText(b, 0, Encoding.GetEncoding(1251));
             }
         }
 
