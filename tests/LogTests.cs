@@ -52,10 +52,11 @@ namespace Tests
         [Fact]
         public void SecondLogReadGivesTheSameEvents()
         {
+            Func<string[]> events = () => Ui.Run(() => Log().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[1].Value + " " + r.Cells[3].Value).ToArray());
             ReadLog();
-            string[] first = Ui.Run(() => Log().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[1].Value + " " + r.Cells[3].Value).ToArray());
+            string[] first = events();
             ReadLog();
-            Assert.Equal(first, Ui.Run(() => Log().Rows.Cast<DataGridViewRow>().Where(r => !r.IsNewRow).Select(r => r.Cells[1].Value + " " + r.Cells[3].Value).ToArray()));
+            Assert.Equal(first, events());
         }
 
         [Fact]

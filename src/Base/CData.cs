@@ -124,21 +124,13 @@ namespace Base
             grids[10].Rows[41].Visible = offset == 0;
 
             // Row 2 is a number on GM6 (its texts are in grids[13]) and on KUSTAR_11 (0 to 30).
+            int firstText = type == TypeDeviceGM.GM6 || type == TypeDeviceGM.KUSTAR_11 ? 3 : 2;
             string[] rowsSms = new string[type == TypeDeviceGM.GM6 ? 3 : 33];
             rowsSms[0] = "Текст SMS лимита";
             rowsSms[1] = "Порог лимита";
-            Array.Copy(Names("Текст SMS ", rowsSms.Length - 2), 0, rowsSms, 2, rowsSms.Length - 2);
-            if (type == TypeDeviceGM.GM6)
-            {
-                rowsSms[2] = "Сброс количества всех SMS";
-            }
-            else if (type == TypeDeviceGM.KUSTAR_11)
-            {
-                rowsSms[2] = "Число (0-30)";
-                Array.Copy(Names("Текст SMS ", 30), 0, rowsSms, 3, 30);
-            }
-            bool number = type == TypeDeviceGM.GM6 || type == TypeDeviceGM.KUSTAR_11;
-            Build(grids[11], new[] { "Значение" }, rowsSms, (r, c) => Text(r == 2 && number ? "0" : string.Empty, false));
+            rowsSms[2] = type == TypeDeviceGM.GM6 ? "Сброс количества всех SMS" : "Число (0-30)";
+            Array.Copy(Names("Текст SMS ", 33 - firstText), 0, rowsSms, firstText, rowsSms.Length - firstText);
+            Build(grids[11], new[] { "Значение" }, rowsSms, (r, c) => Text(r == 2 && firstText == 3 ? "0" : string.Empty, false));
             ((DataGridViewTextBoxColumn)grids[11].Columns[0]).MaxInputLength = 14;
             if (grids.Count > 13)
             {
@@ -938,13 +930,12 @@ namespace Base
             {
                 grids[11].Rows[1].Cells[0].Value = (b[0] + b[1] * 256).ToString();
                 // On GM6 the reset count of all SMS takes the text's third byte.
-                byte[] text = (byte[])b.Clone();
                 if (type == TypeDeviceGM.GM6)
                 {
                     grids[11].Rows[2].Cells[0].Value = b[4].ToString();
-                    text[4] = 0;
+                    b[4] = 0;
                 }
-                grids[11].Rows[0].Cells[0].Value = GetText(text, 2, Encoding.GetEncoding(1251));
+                grids[11].Rows[0].Cells[0].Value = GetText(b, 2, Encoding.GetEncoding(1251));
             }
             else if (n >= 217 && n < 248)
             {
