@@ -131,10 +131,18 @@ namespace Программатор_ГМ2
             {
                 return;
             }
+            combo.DropDown -= cmb_DropDown1;
             combo.DropDownClosed -= cmb_DropDownClosed1;
             combo.SelectionChangeCommitted -= cmbSkrol_SelectionChangeCommitted1;
+            combo.DropDown += cmb_DropDown1;
             combo.DropDownClosed += cmb_DropDownClosed1;
             combo.SelectionChangeCommitted += cmbSkrol_SelectionChangeCommitted1;
+            m_bUpdateAccess = true;
+        }
+
+        /// <summary>Each opening of the type list begins a choice, which its closing applies once.</summary>
+        private void cmb_DropDown1(object sender, EventArgs e)
+        {
             m_bUpdateAccess = true;
         }
 
@@ -161,6 +169,10 @@ namespace Программатор_ГМ2
             string text = Convert.ToString(((ComboBox)sender).SelectedItem);
             m_ColumnIndex = cell.ColumnIndex;
             UpdateCountRelay(TypeDeviceInputLineGMV2.NOT_DEFINED, text, false, oldType, cell.RowIndex + 1);
+            if (ListData[1] > 35)
+            {
+                ListData[1] = 35;
+            }
             cell.Value = text;
         }
 

@@ -37,13 +37,22 @@ namespace Tests
             return Ui.Control<DataGridView>(form, "dataGridView" + n);
         }
 
-        /// <summary>Picks an item in a grid's cell combo as the user does: the editing combo, its choice, its closing.</summary>
-        void Pick(int grid, int row, string text)
+        /// <summary>
+        /// Picks an item in a grid's cell combo as the user does: the editing combo, its list opened
+        /// (and first closed without a choice when asked), its choice, its closing.
+        /// </summary>
+        void Pick(int grid, int row, string text, bool closedOnceBefore = false)
         {
             Ui.Control<TabControl>(form, "tabControl1").SelectedIndex = 1;
             Grid(grid).CurrentCell = Grid(grid).Rows[row].Cells[0];
             Grid(grid).BeginEdit(true);
             ComboBox combo = (ComboBox)Grid(grid).EditingControl;
+            if (closedOnceBefore)
+            {
+                Ui.Call(combo, "OnDropDown", EventArgs.Empty);
+                Ui.Call(combo, "OnDropDownClosed", EventArgs.Empty);
+            }
+            Ui.Call(combo, "OnDropDown", EventArgs.Empty);
             combo.SelectedItem = text;
             Ui.Call(combo, "OnSelectionChangeCommitted", EventArgs.Empty);
             Ui.Call(combo, "OnDropDownClosed", EventArgs.Empty);
@@ -145,6 +154,17 @@ namespace Tests
         }
 
         [Fact]
+        public void LineTypeChosenAfterTheListWasClosedOnceIsApplied()
+        {
+            Ui.Run(() =>
+            {
+                Pick(1, 1, "Блок Автодозвона", closedOnceBefore: true);
+                Assert.Equal(TypeDeviceInputLineGMV2.GM, form.Data.GetTypeDeviceInputLine(1));
+                Assert.Equal(11, Ui.Control<TreeView>(form, "treeView1").Nodes.Count);
+            });
+        }
+
+        [Fact]
         public void RefusedRelayBlockLeavesTheLineUnused()
         {
             Ui.Run(() =>
@@ -174,6 +194,19 @@ namespace Tests
                 tree.SelectedNode = tree.Nodes[3];
                 Assert.True(Grid(6).Columns[6].Visible);
                 Assert.False(Grid(6).Columns[7].Visible);
+            });
+        }
+
+        [Fact]
+        public void RelayModulesKeepTheRelayTotalAtMost35()
+        {
+            Ui.Run(() =>
+            {
+                for (int row = 1; row < 4; row++)
+                {
+                    Pick(3, row, "Модуль 16 реле");
+                }
+                Assert.Equal(35, form.ListData[1]);
             });
         }
 
