@@ -284,7 +284,7 @@ namespace Программатор_ГМ2
         }
 
         /// <summary>
-        /// Factory reset. Outside Autoput the local data is reset to Скала_22 defaults, whatever
+        /// Factory reset. Outside Autoput the local data is reset to the defaults of the model
         /// m_eManualTypeDeviceGM holds.
         /// </summary>
         private void toolStripButton8_Click(object sender, EventArgs e)
@@ -300,7 +300,7 @@ namespace Программатор_ГМ2
                 this.ReadConfig.Show();
                 if (CSettingProgramm.GetTypeProgram() != TypeProgramm.Autoput)
                 {
-                    this.Data.DefaultDevice(ref this.Data, ref this.ListDataGrid, ref this.ListData, TypeDeviceGM.Скала_22);
+                    this.Data.DefaultDevice(ref this.Data, ref this.ListDataGrid, ref this.ListData, this.m_eManualTypeDeviceGM);
                 }
                 this.DeleteItemsModulAutoCall();
                 TreeNode topNode = this.treeView1.TopNode;

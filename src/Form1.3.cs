@@ -367,9 +367,11 @@ namespace Программатор_ГМ2 {
                 return;
             }
             TextBox tb = (TextBox)e.Control;
+            tb.KeyPress -= tbRModulGsm_KeyPress;
             tb.KeyPress += tbRModulGsm_KeyPress;
             if (m_eManualTypeDeviceGM == TypeDeviceGM.KUSTAR_11) {
                 TextBox tbs = (TextBox)e.Control;
+                tbs.KeyUp -= tbupGSMExt_KeyUp;
                 tbs.KeyUp += tbupGSMExt_KeyUp;
             }
         }
@@ -426,14 +428,14 @@ namespace Программатор_ГМ2 {
         }
 
         /// <summary>
-        /// For each of the first 8 columns, GSM control is allowed when any of rows 42–71 is
-        /// checked.
+        /// For each of the first 8 columns, GSM control is allowed when any of rows 42–71,
+        /// shifted by m_nOffsetCountSettingGSMV3, is checked.
         /// </summary>
         private void CheckAllowGSM() {
             for (int i = 0; i < 8; i++) {
                 bool bFindDeviceRele = false;
                 for (int ri = 0; ri < 30; ri++) {
-                    if ((bool)dataGridView12.Rows[41 + ri + 1].Cells[i].Value) {
+                    if ((bool)dataGridView12.Rows[41 + State.m_nOffsetCountSettingGSMV3 + ri + 1].Cells[i].Value) {
                         bFindDeviceRele = true;
                         break;
                     }
@@ -476,6 +478,7 @@ namespace Программатор_ГМ2 {
                     State.nNumberSh - 42);
                 uiArrayWantSend[8] = 0;
                 uiArrayWantSend[9] = 0;
+                uiArrayWantSend[17] = 0;
                 // Byte 10 is 32 when row 11 of the key's column is checked, and 0 otherwise.
                 uiArrayWantSend[10] = (byte)((bool)ListDataGrid[5].Rows[11].Cells[State.nNumberSh - 42].Value ? 32 : 0);
                 // count is shared by reference across the four CheckGroup calls below, so
@@ -501,8 +504,8 @@ namespace Программатор_ГМ2 {
                     (int)State.usOffsetForShKeyGM, 0);
                 uiArrayWantSend[14] = (byte)Convert.ToInt32(strSum, 2);
                 // Relay addresses are stored in pairs: key k uses m_aAdressDeviceRelay[2k] and [2k
-                // + 1], so the array needs 2 × ListData[4] entries. Byte 17 is written only when
-                // both addresses are non-zero.
+                // + 1], so the array needs 2 × ListData[4] entries. Byte 17 is the key's record
+                // number only when both addresses are non-zero, and 0 otherwise.
                 uiArrayWantSend[15] =
                     (byte)m_aAdressDeviceRelay[(State.nNumberSh - 42) * 2];
                 uiArrayWantSend[16] =
@@ -642,7 +645,7 @@ namespace Программатор_ГМ2 {
                 // one, falls to the default case.
                 switch (count) {
                     case 16:
-                        view.Value = DescriptionTypDevice.NameRelayModule[1];
+                        view.Value = DescriptionTypDevice.NameRelayModule[2];
                         break;
                     case 8:
                         view.Value = DescriptionTypDevice.NameRelayModule[1];
@@ -728,7 +731,7 @@ namespace Программатор_ГМ2 {
 
                 for (int j = 0, mj = nOffsetKey; mj < nCountAllKeyForDevice; mj++, j++) {
                     ParameterKey param = InfoAboutKey.Get(j);
-                    if (mj < 35) {
+                    if (mj < 36) {
                         Data.SetTypeKey(mj, param.Key);
                         dataGridView7.Rows[13].Cells[mj].Value = param.bUpLevel;
                         for (int ri = 0; ri < 30; ri++) {

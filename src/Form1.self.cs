@@ -955,8 +955,8 @@ namespace Программатор_ГМ2
 
                                                                 // Hidden cells are slots the panel does not have.
                                                                 // They are skipped by moving to the next zone, and
-                                                                // the frame is just acknowledged so the device sends
-                                                                // the next one.
+                                                                // the frame is acknowledged and removed, so the next
+                                                                // one from the device drives the next slot.
                                                                 if (!m_Grid.Rows[State.nNumberImemTM - 1].Cells[
                                                                     State.nNumberSh - 1].Visible)
                                                                 {
@@ -968,6 +968,10 @@ namespace Программатор_ГМ2
 
                                                                     Data.CrcOk(ref Port.ArrayOk);
 
+                                                                    if (ReadInfo.Count > 0)
+                                                                    {
+                                                                        ReadInfo.RemoveRange(0, length + 6);
+                                                                    }
                                                                     if (!serialPort1.IsOpen)
                                                                     {
                                                                         continue;
@@ -1101,7 +1105,7 @@ namespace Программатор_ГМ2
                                                                                         16);
                                                                                 }
                                                                                 CError.WriteProtocolFile(
-                                                                                    " Удаление ключа ТМ " + strKey
+                                                                                    " Удаление ключа ТМ " + strOldKeyTM
                                                                                     + " ШС" +
                                                                                     State.nNumberSh.ToString() +
                                                                                     " ТМ" +
@@ -1451,6 +1455,10 @@ namespace Программатор_ГМ2
 
                                                                     Data.CrcOk(ref Port.ArrayOk);
 
+                                                                    if (ReadInfo.Count > 0)
+                                                                    {
+                                                                        ReadInfo.RemoveRange(0, length + 6);
+                                                                    }
                                                                     if (!serialPort1.IsOpen)
                                                                     {
                                                                         continue;
@@ -2341,7 +2349,7 @@ namespace Программатор_ГМ2
                                                                         {
                                                                             // An empty reset count is stored back as 0 before it
                                                                             // is parsed.
-                                                                            if (String.IsNullOrEmpty(m_GridView.Rows[2].Cells[0].Value.ToString()))
+                                                                            if (String.IsNullOrEmpty(Convert.ToString(m_GridView.Rows[2].Cells[0].Value)))
                                                                             {
                                                                                 m_GridView.Rows[2].Cells[0].Value = 0;
                                                                             }

@@ -175,6 +175,7 @@ namespace Tests
                 Grid(12).Rows[0].Cells[0].Value = new Telefon("89001234567");
                 Grid(12).Rows[35 + 7].Cells[0].Value = true;
                 Grid(12).Rows[44 + 1].Cells[0].Value = true;
+                Grid(12).Rows[35 + 7].Cells[1].Value = true;
                 Grid(13).Rows[0].Cells[0].Value = "ОК";
                 Grid(13).Rows[1].Cells[0].Value = "250";
                 Grid(13).Rows[2].Cells[0].Value = "7";
@@ -183,11 +184,29 @@ namespace Tests
                 Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
             });
             Assert.Equal("Настройки сохранены\nПерезагрузка прибора", Finished(form.ReadConfig, 120));
+            // Control through GSM comes from the phone's zone rows below the extra flag, not from that flag.
+            Assert.Equal(new[] { true, false }, State.bAllowManagementThroughGSM.Take(2));
             List<string> written = Cells();
             Ui.Run(() => Ui.Call(form, "toolStripButton10_Click", null, EventArgs.Empty));
             Assert.Equal("Настройки прочитаны", Finished(form.ReadConfig, 120));
             Assert.Equal(written, Cells());
             Assert.Contains("13:30:0=Тест", written);
+        }
+
+        [Fact]
+        public void Gm6EmptyResetCountIsWrittenAsZeroAndAFactoryResetKeepsTheGm6Layout()
+        {
+            Ui.Run(() =>
+            {
+                Grid(13).Rows[2].Cells[0].Value = null;
+                Ui.Call(form, "toolStripButton6_Click", null, EventArgs.Empty);
+            });
+            Assert.Equal("Настройки сохранены\nПерезагрузка прибора", Finished(form.ReadConfig, 60));
+            Assert.Equal("0", Ui.Run(() => Grid(13).Rows[2].Cells[0].Value.ToString()));
+
+            Ui.Run(() => Ui.Call(form, "toolStripButton8_Click", null, EventArgs.Empty));
+            Assert.True(Ui.WaitFor(() => form.ReadConfig.label1.Text == "Настройки cброшены на заводские", 10));
+            Assert.Equal(new[] { 74, 3 }, Ui.Run(() => new[] { Grid(12).RowCount, Grid(13).RowCount }));
         }
     }
 }
