@@ -1095,15 +1095,6 @@ namespace Программатор_ГМ2
                                                                             if (CSettingProgramm.GetTypeProgram() ==
                                                                                 TypeProgramm.PcProgramm)
                                                                             {
-                                                                                String strKey = null;
-
-                                                                                for (int i = 9;
-                                                                                     i < buffer1.Length; i++)
-                                                                                {
-                                                                                    strKey += Convert.ToString(
-                                                                                        buffer1[i],
-                                                                                        16);
-                                                                                }
                                                                                 CError.WriteProtocolFile(
                                                                                     " Удаление ключа ТМ " + strOldKeyTM
                                                                                     + " ШС" +
