@@ -24,7 +24,7 @@ namespace Программатор_ГМ2
         public DialogLog LogDialog = new DialogLog();
 
         int m_RowIndex = -1, m_ColumnIndex = -1;
-        bool m_bUpdateAccess, m_bExit, m_bStop, m_bResizeUser;
+        bool m_bUpdateAccess, m_bNextFrame, m_bStop, m_bResizeUser;
         int[] ConvertMassiveDevice, ConvertMassive;
         int m_CountMainRelay;
         Thread ThSaveConfig, ThReadConfig, ThDlgFrage, Proces, ThTransmission;

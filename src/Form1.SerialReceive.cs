@@ -21,9 +21,9 @@ namespace Программатор_ГМ2
             try
             {
                 int length = 0;
-                // m_bExit drives the do/while below. It starts true and is set false whenever the
+                // m_bNextFrame drives the do/while below. It starts true and is set false whenever the
                 // buffer holds no complete frame, so one event can handle several queued frames.
-                m_bExit = true;
+                m_bNextFrame = true;
                 int ReadLong = 0;
                 // m_bStop is checked under lockerStop. When it is set, the bytes already waiting
                 // in the driver are not read, and they stay queued for a later event.
@@ -491,21 +491,21 @@ namespace Программатор_ГМ2
                                                                     // already cleared.
                                                                     continue;
                                                                 }
-                                                                Byte[] data = new Byte[8];
-                                                                data[0] = (Byte) 170;
-                                                                data[1] = (Byte) 0;
-                                                                data[2] = (Byte) 50;
-                                                                data[3] = (Byte) Data.IncCounter(Port.ArrayOk[3]);
-                                                                data[4] = (Byte) 2;
-                                                                data[5] = (Byte) 164;
+                                                                Byte[] infoRequest = new Byte[8];
+                                                                infoRequest[0] = (Byte) 170;
+                                                                infoRequest[1] = (Byte) 0;
+                                                                infoRequest[2] = (Byte) 50;
+                                                                infoRequest[3] = (Byte) Data.IncCounter(Port.ArrayOk[3]);
+                                                                infoRequest[4] = (Byte) 2;
+                                                                infoRequest[5] = (Byte) 164;
 
-                                                                data[6] = (Byte) State.nNumberSh;
+                                                                infoRequest[6] = (Byte) State.nNumberSh;
 
-                                                                data[7] = (Byte) 0;
-                                                                data[7] = (Byte) Data.GetCrc(data);
+                                                                infoRequest[7] = (Byte) 0;
+                                                                infoRequest[7] = (Byte) Data.GetCrc(infoRequest);
                                                                 if (serialPort1.IsOpen)
                                                                 {
-                                                                    serialPort1.Write(data, 0, data.Length);
+                                                                    serialPort1.Write(infoRequest, 0, infoRequest.Length);
                                                                 }
                                                             }
                                                         }
@@ -698,7 +698,7 @@ namespace Программатор_ГМ2
                                                                 {
                                                                     Data.UpdateProgressBar(ReadConfig.progressBar1,
                                                                                            State.lShowRecord);
-                                                                    string Format = null;
+                                                                    string statusText = null;
 
                                                                     // Record ranges: 0-29 zones, 32-35 partitions, 42-77
                                                                     // electronic keys, 78-112 relays, 129-159 expansion
@@ -708,50 +708,50 @@ namespace Программатор_ГМ2
                                                                     // label text, shown as null.
                                                                     if (State.nNumberSh >= 0 && State.nNumberSh < 30)
                                                                     {
-                                                                        Format = "Чтение параметров ШС";
+                                                                        statusText = "Чтение параметров ШС";
                                                                     }
                                                                     else if (State.nNumberSh >= 32 &&
                                                                              State.nNumberSh < 36)
                                                                     {
-                                                                        Format = "Чтение Разделов";
+                                                                        statusText = "Чтение Разделов";
                                                                     }
                                                                     else if (State.nNumberSh >= 42 &&
                                                                              State.nNumberSh < 78)
                                                                     {
-                                                                        Format = "Чтение Параметров эл. ключей";
+                                                                        statusText = "Чтение Параметров эл. ключей";
                                                                     }
                                                                     else if (State.nNumberSh >= 78 &&
                                                                              State.nNumberSh < 113)
                                                                     {
-                                                                        Format = "Чтение Параметров реле";
+                                                                        statusText = "Чтение Параметров реле";
                                                                     }
                                                                     else if (State.nNumberSh >= 129 &&
                                                                              State.nNumberSh < 160)
                                                                     {
-                                                                        Format = "Чтение Добавленых устройств";
+                                                                        statusText = "Чтение Добавленых устройств";
                                                                     }
                                                                     else if (State.nNumberSh >= 200 &&
                                                                              State.nNumberSh < 208)
                                                                     {
-                                                                        Format = "Чтение Номеров телефонов";
+                                                                        statusText = "Чтение Номеров телефонов";
                                                                     }
                                                                     else if (State.nNumberSh >= 208 &&
                                                                              State.nNumberSh < 216)
                                                                     {
-                                                                        Format =
+                                                                        statusText =
                                                                             "Чтение признаков управления телефонов";
                                                                     }
                                                                     else if (State.nNumberSh >= 216 &&
                                                                              State.nNumberSh < 217)
                                                                     {
-                                                                        Format = "Чтение порога лимита";
+                                                                        statusText = "Чтение порога лимита";
                                                                     }
                                                                     else if (State.nNumberSh >= 217 &&
                                                                              State.nNumberSh < 248)
                                                                     {
-                                                                        Format = "Чтение текстовых имена для SMS";
+                                                                        statusText = "Чтение текстовых имена для SMS";
                                                                     }
-                                                                    Data.UpdateText(ReadConfig.label1, Format,
+                                                                    Data.UpdateText(ReadConfig.label1, statusText,
                                                                                     TypWindows.None);
 
                                                                     AdrressRecord[0] = (Byte) 170;
@@ -806,7 +806,7 @@ namespace Программатор_ГМ2
                                                                 {
                                                                     Byte[] buffer1 = new byte[16];
                                                                     string key = null;
-                                                                    Byte[] key1 = new byte[6];
+                                                                    Byte[] keyBytes = new byte[6];
 
                                                                     // BPO keys come from grid 6. Rows are key indexes 1
                                                                     // to 8, and columns are zone numbers starting at 1.
@@ -825,7 +825,7 @@ namespace Программатор_ГМ2
                                                                     // to the next zone. No frame is sent and the frame
                                                                     // stays unremoved, so the loop re-parses it and
                                                                     // tries the next slot on the same frame.
-                                                                    if (!Data.KeyToInt(key, ref key1))
+                                                                    if (!Data.KeyToInt(key, ref keyBytes))
                                                                     {
                                                                         State.nNumberImemTM++;
                                                                         if (State.nNumberImemTM > 8)
@@ -854,13 +854,13 @@ namespace Программатор_ГМ2
                                                                         buffer1[8] = (Byte) 1;
 
                                                                         // The six key bytes are sent in reverse order of
-                                                                        // key1, with key1[5] first.
-                                                                        buffer1[9] = (Byte) key1[5];
-                                                                        buffer1[10] = (Byte) key1[4];
-                                                                        buffer1[11] = (Byte) key1[3];
-                                                                        buffer1[12] = (Byte) key1[2];
-                                                                        buffer1[13] = (Byte) key1[1];
-                                                                        buffer1[14] = (Byte) key1[0];
+                                                                        // keyBytes, with keyBytes[5] first.
+                                                                        buffer1[9] = keyBytes[5];
+                                                                        buffer1[10] = keyBytes[4];
+                                                                        buffer1[11] = keyBytes[3];
+                                                                        buffer1[12] = keyBytes[2];
+                                                                        buffer1[13] = keyBytes[1];
+                                                                        buffer1[14] = keyBytes[0];
 
                                                                         buffer1[15] = (Byte) 0;
 
@@ -1069,29 +1069,29 @@ namespace Программатор_ГМ2
                                                                          !String.IsNullOrEmpty(strOldKeyTM) &&
                                                                          !String.IsNullOrEmpty(strKeyTM)))
                                                                     {
-                                                                        Byte[] buffer2 = new byte[9];
+                                                                        Byte[] deleteRequest = new byte[9];
 
-                                                                        buffer2[0] = (Byte) 170;
-                                                                        buffer2[1] = (Byte) 0;
-                                                                        buffer2[2] = (Byte) 50;
-                                                                        buffer2[3] =
+                                                                        deleteRequest[0] = (Byte) 170;
+                                                                        deleteRequest[1] = (Byte) 0;
+                                                                        deleteRequest[2] = (Byte) 50;
+                                                                        deleteRequest[3] =
                                                                             (Byte) Data.IncCounter(Port.ArrayOk[3]);
-                                                                        buffer2[4] = (Byte) 3;
-                                                                        buffer2[5] = (Byte) 145;
+                                                                        deleteRequest[4] = (Byte) 3;
+                                                                        deleteRequest[5] = (Byte) 145;
 
-                                                                        buffer2[6] = (Byte) (State.nNumberSh +
+                                                                        deleteRequest[6] = (Byte) (State.nNumberSh +
                                                                                              State.offsetForSaveKey);
-                                                                        buffer2[7] = (Byte) State.nNumberImemTM;
+                                                                        deleteRequest[7] = (Byte) State.nNumberImemTM;
 
-                                                                        buffer2[8] = (Byte) 0;
+                                                                        deleteRequest[8] = (Byte) 0;
                                                                         Data.SetKeyTM(State.nNumberImemTM - 1,
                                                                                       State.nNumberSh - 1, null);
 
-                                                                        buffer2[8] = (Byte) Data.GetCrc(buffer2);
+                                                                        deleteRequest[8] = (Byte) Data.GetCrc(deleteRequest);
                                                                         if (serialPort1.IsOpen)
                                                                         {
-                                                                            serialPort1.Write(buffer2, 0,
-                                                                                              buffer2.Length);
+                                                                            serialPort1.Write(deleteRequest, 0,
+                                                                                              deleteRequest.Length);
                                                                             if (CSettingProgramm.GetTypeProgram() ==
                                                                                 TypeProgramm.PcProgramm)
                                                                             {
@@ -1112,11 +1112,11 @@ namespace Программатор_ГМ2
                                                                     }
                                                                     else
                                                                     {
-                                                                        Byte[] key1 = new byte[6];
+                                                                        Byte[] keyBytes = new byte[6];
 
                                                                         // Keys that do not parse are skipped without
                                                                         // sending, in the same way as in the BPO key write.
-                                                                        if (!Data.KeyToInt(strKeyTM, ref key1))
+                                                                        if (!Data.KeyToInt(strKeyTM, ref keyBytes))
                                                                         {
                                                                             State.nNumberImemTM++;
                                                                             if (State.nNumberImemTM > 8)
@@ -1141,12 +1141,12 @@ namespace Программатор_ГМ2
 
                                                                         buffer1[8] = (Byte) 1;
 
-                                                                        buffer1[9] = (Byte) key1[5];
-                                                                        buffer1[10] = (Byte) key1[4];
-                                                                        buffer1[11] = (Byte) key1[3];
-                                                                        buffer1[12] = (Byte) key1[2];
-                                                                        buffer1[13] = (Byte) key1[1];
-                                                                        buffer1[14] = (Byte) key1[0];
+                                                                        buffer1[9] = keyBytes[5];
+                                                                        buffer1[10] = keyBytes[4];
+                                                                        buffer1[11] = keyBytes[3];
+                                                                        buffer1[12] = keyBytes[2];
+                                                                        buffer1[13] = keyBytes[1];
+                                                                        buffer1[14] = keyBytes[0];
 
                                                                         buffer1[15] = (Byte) 0;
 
@@ -1873,7 +1873,7 @@ namespace Программатор_ГМ2
                                                                                  m_eManualTypeDeviceGM ==
                                                                                  TypeDeviceGM.GM6
                                                                                      ? State.usOffsetForShKeyGM - 1
-                                                                                     : 11].Cells[State.nNumberSh - 42]
+                                                                                     : CData.RowFlagKey].Cells[State.nNumberSh - 42]
                                                                                  .Value
                                                                                  ? 0x20
                                                                                  : 0);
@@ -1881,25 +1881,25 @@ namespace Программатор_ГМ2
 
                                                                         strBits = Data.CheckGroup(ListDataGrid[5], 1,
                                                                                                   ref iError, 42,
-                                                                                                  (int)State.usOffsetForShKeyGM);
+                                                                                                  State.usOffsetForShKeyGM);
                                                                         buffer1[11] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
 
                                                                         strBits = Data.CheckGroup(ListDataGrid[5], 2,
                                                                                                   ref iError, 42,
-                                                                                                  (int)State.usOffsetForShKeyGM);
+                                                                                                  State.usOffsetForShKeyGM);
                                                                         buffer1[12] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
 
                                                                         strBits = Data.CheckGroup(ListDataGrid[5], 3,
                                                                                                   ref iError, 42,
-                                                                                                  (int)State.usOffsetForShKeyGM);
+                                                                                                  State.usOffsetForShKeyGM);
                                                                         buffer1[13] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
 
                                                                         strBits = Data.CheckGroup(ListDataGrid[5], 4,
                                                                                                   ref iError, 42,
-                                                                                                  (int)State.usOffsetForShKeyGM);
+                                                                                                  State.usOffsetForShKeyGM);
                                                                         buffer1[14] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
 
@@ -1976,7 +1976,7 @@ namespace Программатор_ГМ2
                                                                         buffer1[10] =
                                                                             (Byte)
                                                                             ((bool)
-                                                                             ListDataGrid[4].Rows[8].Cells[
+                                                                             ListDataGrid[4].Rows[CData.RowLevelRelay].Cells[
                                                                                  State.nNumberSh - 78].Value
                                                                                  ? 0x20
                                                                                  : 0);
@@ -1986,28 +1986,28 @@ namespace Программатор_ГМ2
                                                                         strBits =
                                                                             Data.CheckGroup(ListDataGrid[4], 1,
                                                                                             ref iError, 78,
-                                                                                            (int)State.usOffsetForShReleayGM);
+                                                                                            State.usOffsetForShReleayGM);
                                                                         buffer1[11] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
 
                                                                         strBits =
                                                                             Data.CheckGroup(ListDataGrid[4], 2,
                                                                                             ref iError, 78,
-                                                                                            (int)State.usOffsetForShReleayGM);
+                                                                                            State.usOffsetForShReleayGM);
                                                                         buffer1[12] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
 
                                                                         strBits =
                                                                             Data.CheckGroup(ListDataGrid[4], 3,
                                                                                             ref iError, 78,
-                                                                                            (int)State.usOffsetForShReleayGM);
+                                                                                            State.usOffsetForShReleayGM);
                                                                         buffer1[13] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
 
                                                                         strBits =
                                                                             Data.CheckGroup(ListDataGrid[4], 4,
                                                                                             ref iError, 78,
-                                                                                            (int)State.usOffsetForShReleayGM);
+                                                                                            State.usOffsetForShReleayGM);
                                                                         buffer1[14] =
                                                                             (Byte) Convert.ToInt32(strBits, 2);
                                                                     }
@@ -2037,7 +2037,7 @@ namespace Программатор_ГМ2
                                                                         DataGridView m_GridView = null;
                                                                         bool Stop = false;
                                                                         Int32 offsetForSH = 0;
-                                                                        Int32 offsetForShHantam = 129;
+                                                                        Int32 offsetForColumn = 129;
                                                                         // The device type selects which grid holds its group
                                                                         // bits and the column offset used. GSM, BPO and
                                                                         // thermal-relay lines carry no group bits, and their
@@ -2055,7 +2055,7 @@ namespace Программатор_ГМ2
                                                                             TypeDeviceInputLineGMV2.EMIS3)
                                                                         {
                                                                             m_GridView = ListDataGrid[5];
-                                                                            offsetForSH = 12;
+                                                                            offsetForSH = State.usOffsetForShKeyGM;
                                                                         }
                                                                         else if (
                                                                             Data.GetTypeDeviceInputLine(State.nNumberSh -
@@ -2075,7 +2075,7 @@ namespace Программатор_ГМ2
                                                                             // index in byte 19.
                                                                             m_GridView = ListDataGrid[7];
                                                                             offsetForSH = 8;
-                                                                            offsetForShHantam = 130;
+                                                                            offsetForColumn = 130;
                                                                             buffer1[9] = 0x4;
                                                                             buffer1[19] =
                                                                                 (byte)GetIndexAlarmShPortAccess();
@@ -2100,7 +2100,7 @@ namespace Программатор_ГМ2
 
                                                                             strBits = Data.CheckGroup(m_GridView, 1,
                                                                                                       ref iError,
-                                                                                                      offsetForShHantam,
+                                                                                                      offsetForColumn,
                                                                                                       offsetForSH);
                                                                             buffer1[11] =
                                                                                 (Byte)
@@ -2108,7 +2108,7 @@ namespace Программатор_ГМ2
 
                                                                             strBits = Data.CheckGroup(m_GridView, 2,
                                                                                                       ref iError,
-                                                                                                      offsetForShHantam,
+                                                                                                      offsetForColumn,
                                                                                                       offsetForSH);
                                                                             buffer1[12] =
                                                                                 (Byte)
@@ -2116,7 +2116,7 @@ namespace Программатор_ГМ2
 
                                                                             strBits = Data.CheckGroup(m_GridView, 3,
                                                                                                       ref iError,
-                                                                                                      offsetForShHantam,
+                                                                                                      offsetForColumn,
                                                                                                       offsetForSH);
                                                                             buffer1[13] =
                                                                                 (Byte)
@@ -2124,7 +2124,7 @@ namespace Программатор_ГМ2
 
                                                                             strBits = Data.CheckGroup(m_GridView, 4,
                                                                                                       ref iError,
-                                                                                                      offsetForShHantam,
+                                                                                                      offsetForColumn,
                                                                                                       offsetForSH);
                                                                             buffer1[14] =
                                                                                 (Byte)
@@ -2174,10 +2174,10 @@ namespace Программатор_ГМ2
                                                                             // The digits go from byte 7 onward as ASCII. Numbers
                                                                             // longer than 16 characters would reach the checksum
                                                                             // byte at 23 and beyond.
-                                                                            Byte[] array = Encoding.ASCII.GetBytes(telefon.Number);
-                                                                            for (int i = 0; i < array.Length; i++)
+                                                                            Byte[] numberBytes = Encoding.ASCII.GetBytes(telefon.Number);
+                                                                            for (int i = 0; i < numberBytes.Length; i++)
                                                                             {
-                                                                                buffer1[i + 7] = array[i];
+                                                                                buffer1[i + 7] = numberBytes[i];
                                                                             }
                                                                             telefon.Number = mobileNumberTmp;
                                                                         }
@@ -2325,11 +2325,11 @@ namespace Программатор_ГМ2
                                                                             // The SMS text is encoded in code page 1251 from
                                                                             // byte 9 onward. On GM6, byte 11 is then overwritten
                                                                             // by the reset count below.
-                                                                            Byte[] array = Encoding.GetEncoding(1251).GetBytes(m_GridView.Rows[0].Cells[0].Value.ToString());
+                                                                            Byte[] textBytes = Encoding.GetEncoding(1251).GetBytes(m_GridView.Rows[0].Cells[0].Value.ToString());
 
-                                                                            for (int i = 0; i < array.Length; i++)
+                                                                            for (int i = 0; i < textBytes.Length; i++)
                                                                             {
-                                                                                buffer1[i + 9] = array[i];
+                                                                                buffer1[i + 9] = textBytes[i];
                                                                             }
                                                                         }
                                                                         #endregion;
@@ -2377,13 +2377,13 @@ namespace Программатор_ГМ2
 
                                                                         if (GridView.Rows[State.nNumberSh + offsetSmsSpec - 215].Cells[0].Value != null)
                                                                         {
-                                                                            Byte[] array = Encoding.GetEncoding(1251).GetBytes(
+                                                                            Byte[] textBytes = Encoding.GetEncoding(1251).GetBytes(
                                                                                 GridView.Rows[State.nNumberSh + offsetSmsSpec -
                                                                                               215].Cells[0].Value.ToString());
 
-                                                                            for (int i = 0; i < array.Length; i++)
+                                                                            for (int i = 0; i < textBytes.Length; i++)
                                                                             {
-                                                                                buffer1[i + 7] = array[i];
+                                                                                buffer1[i + 7] = textBytes[i];
                                                                             }
                                                                         }
                                                                     }
@@ -2506,17 +2506,17 @@ namespace Программатор_ГМ2
                                                     }
                                                     else
                                                     {
-                                                        m_bExit = false;
+                                                        m_bNextFrame = false;
                                                     }
                                                 }
                                                 else
                                                 {
-                                                    m_bExit = false;
+                                                    m_bNextFrame = false;
                                                 }
                                             }
                                             else
                                             {
-                                                m_bExit = false;
+                                                m_bNextFrame = false;
                                             }
                                         }
                                         else
@@ -2534,12 +2534,12 @@ namespace Программатор_ГМ2
                                             {
                                                 ReadInfo.RemoveRange(0, 3);
                                             }
-                                            m_bExit = false;
+                                            m_bNextFrame = false;
                                         }
                                     }
                                     else
                                     {
-                                        m_bExit = false;
+                                        m_bNextFrame = false;
                                     }
                                 }
                                 else
@@ -2561,13 +2561,13 @@ namespace Программатор_ГМ2
                                     }
                                     else
                                     {
-                                        m_bExit = false;
+                                        m_bNextFrame = false;
                                     }
                                 }
                             }
                             else
                             {
-                                m_bExit = false;
+                                m_bNextFrame = false;
                             }
                         }
                         else
@@ -2578,15 +2578,15 @@ namespace Программатор_ГМ2
                             }
                             else
                             {
-                                m_bExit = false;
+                                m_bNextFrame = false;
                             }
                         }
                     }
                     else
                     {
-                        m_bExit = false;
+                        m_bNextFrame = false;
                     }
-                } while (m_bExit);
+                } while (m_bNextFrame);
             }
             catch (Exception p_oException)
             {
