@@ -20,27 +20,27 @@ namespace Программатор_ГМ2
         {
             try
             {
-                Form1 form2 = (Form1) form;
+                Form1 mainForm = (Form1) form;
                 while (true)
                 {
-                    lock (form2.Control.lockerInterfice)
+                    lock (mainForm.Control.lockerInterfice)
                     {
-                        if (form2.Control.m_StopProramm)
+                        if (mainForm.Control.m_StopProramm)
                         {
                             break;
                         }
                     }
-                    if ((form2.serialPort1 != null) && form2.serialPort1.IsOpen)
+                    if ((mainForm.serialPort1 != null) && mainForm.serialPort1.IsOpen)
                     {
                         // Six empty polls in a row (about 3 s at 500 ms each) turn the indicator
                         // red and call SetActionControlButton with false. The counter restarts at
                         // 0, so the next red needs another six.
-                        if (form2.nCountNotConnecting > 5)
+                        if (mainForm.nCountNotConnecting > 5)
                         {
-                            form2.Control.LightListComPort(form2, form2.toolStripComboBox1, LightComPort.RED_LIGHT);
-                            form2.Control.SetActionControlButton(form2.toolStrip1, TypWindows.STATUSSTRIP, false, null, TypeActionForControl.Empty, null, null, null);
-                            form2.Light = LightComPort.RED_LIGHT;
-                            form2.nCountNotConnecting = 0;
+                            mainForm.Control.LightListComPort(mainForm, mainForm.toolStripComboBox1, LightComPort.RED_LIGHT);
+                            mainForm.Control.SetActionControlButton(mainForm.toolStrip1, TypWindows.STATUSSTRIP, false, null, TypeActionForControl.Empty, null, null, null);
+                            mainForm.Light = LightComPort.RED_LIGHT;
+                            mainForm.nCountNotConnecting = 0;
                             // continue skips the sleep and the stop checks, so the next pass runs
                             // at once with the counter at 0.
                             continue;
@@ -50,40 +50,40 @@ namespace Программатор_ГМ2
                             // Any unread byte counts as a sign of life and resets the silence
                             // count. BytesToRead does not consume, so the bytes stay in the
                             // buffer.
-                            if (form2.serialPort1.BytesToRead == 0)
+                            if (mainForm.serialPort1.BytesToRead == 0)
                             {
-                                form2.nCountNotConnecting++;
+                                mainForm.nCountNotConnecting++;
                             }
                             else
                             {
-                                form2.nCountNotConnecting = 0;
+                                mainForm.nCountNotConnecting = 0;
                             }
                             // Red is sticky. With nCountConnecting at 0, grey only replaces a
                             // non-red indicator, and only a nonzero nCountConnecting brings green
                             // back.
-                            if (form2.nCountConnecting == 0)
+                            if (mainForm.nCountConnecting == 0)
                             {
-                                form2.nCountConnecting = 0;
-                                if (form2.Light != LightComPort.RED_LIGHT)
+                                mainForm.nCountConnecting = 0;
+                                if (mainForm.Light != LightComPort.RED_LIGHT)
                                 {
-                                    form2.Control.LightListComPort(form2, form2.toolStripComboBox1, LightComPort.GREY_LIGHT);
-                                    form2.Light = LightComPort.GREY_LIGHT;
+                                    mainForm.Control.LightListComPort(mainForm, mainForm.toolStripComboBox1, LightComPort.GREY_LIGHT);
+                                    mainForm.Light = LightComPort.GREY_LIGHT;
                                 }
                             }
-                            else if (!form2.IsDisposed)
+                            else if (!mainForm.IsDisposed)
                             {
-                                form2.Control.LightListComPort(form2, form2.toolStripComboBox1, LightComPort.GREN_LIGHT);
-                                form2.Light = LightComPort.GREN_LIGHT;
+                                mainForm.Control.LightListComPort(mainForm, mainForm.toolStripComboBox1, LightComPort.GREN_LIGHT);
+                                mainForm.Light = LightComPort.GREN_LIGHT;
                                 // Zeroing here means each nonzero nCountConnecting shows green
                                 // once. The next poll falls back to grey unless it is set again.
-                                form2.nCountConnecting = 0;
+                                mainForm.nCountConnecting = 0;
                             }
                         }
                     }
                     Thread.Sleep(500);
                     // Both conditions must hold to leave here, so a closed port on a live form
                     // keeps the loop running.
-                    if (!form2.serialPort1.IsOpen && form2.IsDisposed)
+                    if (!mainForm.serialPort1.IsOpen && mainForm.IsDisposed)
                     {
                         break;
                     }
@@ -91,7 +91,7 @@ namespace Программатор_ГМ2
                     // closing the window stops the thread.
                     lock (lockerStop)
                     {
-                        if (form2.m_bStop)
+                        if (mainForm.m_bStop)
                         {
                             break;
                         }
@@ -144,13 +144,12 @@ namespace Программатор_ГМ2
             allInfoAboutDevice.nCounterSh = this.ListData[0];
             InfoAboutDevice.SetInfoDevice(allInfoAboutDevice);
             // The device name index is 0, or 5 for Тлфон_ЭРА.
-            int num2 = 0;
+            int nNameIndex = 0;
             if (this.m_eManualTypeDeviceGM == TypeDeviceGM.Тлфон_ЭРА)
             {
-                num2 = 5;
+                nNameIndex = 5;
             }
-            string txt = DescriptionTypDevice.NameDevice[num2] + InfoAboutDevice.GetCountSH().ToString();
-            this.Control.SetTextToolStripStatus(Hwnd.m_StatusStrip, txt, this.m_eManualTypeDeviceGM);
+            this.Control.SetTextToolStripStatus(Hwnd.m_StatusStrip, DescriptionTypDevice.NameDevice[nNameIndex] + InfoAboutDevice.GetCountSH().ToString(), this.m_eManualTypeDeviceGM);
             TreeNode topNode = this.treeView1.TopNode;
             // Selecting again shows the top node's grid also when it was selected already.
             this.treeView1.SelectedNode = null;
@@ -303,8 +302,7 @@ namespace Программатор_ГМ2
                     this.Data.DefaultDevice(ref this.Data, ref this.ListDataGrid, ref this.ListData, this.m_eManualTypeDeviceGM);
                 }
                 this.DeleteItemsModulAutoCall();
-                TreeNode topNode = this.treeView1.TopNode;
-                this.treeView1.SelectedNode = topNode;
+                this.treeView1.SelectedNode = this.treeView1.TopNode;
                 this.treeView1.Select();
                 // bDefaultConfig is raised, and the save, register, key, log and load flags are
                 // cleared.
@@ -334,24 +332,24 @@ namespace Программатор_ГМ2
         /// </summary>
         private static void TikcProgress(object form)
         {
-            bool flag = true;
-            Form1 form2 = (Form1) form;
-            while (flag)
+            bool bRun = true;
+            Form1 mainForm = (Form1) form;
+            while (bRun)
             {
-                if (State.lShowRecord > form2.ReadConfig.progressBar1.Maximum)
+                if (State.lShowRecord > mainForm.ReadConfig.progressBar1.Maximum)
                 {
-                    flag = false;
+                    bRun = false;
                 }
-                form2.Data.UpdateProgressBar(form2.ReadConfig.progressBar1, State.lShowRecord, TypeUpdateProgressBar.ControlMinMax);
+                mainForm.Data.UpdateProgressBar(mainForm.ReadConfig.progressBar1, State.lShowRecord, TypeUpdateProgressBar.ControlMinMax);
                 State.lShowRecord++;
                 Thread.Sleep(100);
             }
-            form2.Data.UpdateText(form2.ReadConfig.label1, "Настройки cброшены на заводские", TypWindows.Automatically, null);
-            form2.Control.DialogForm(form2.ReadConfig, StatusDialog.Finish_Show, "", form2.ReadConfig.button1, null, null);
+            mainForm.Data.UpdateText(mainForm.ReadConfig.label1, "Настройки cброшены на заводские", TypWindows.Automatically, null);
+            mainForm.Control.DialogForm(mainForm.ReadConfig, StatusDialog.Finish_Show, "", mainForm.ReadConfig.button1, null, null);
             // In Autoput mode the dialog closes itself; otherwise it is left for the user.
             if (CSettingProgramm.GetTypeProgram() == TypeProgramm.Autoput)
             {
-                form2.Control.DialogForm(form2.ReadConfig, StatusDialog.Finish_Close, "", null, null, null);
+                mainForm.Control.DialogForm(mainForm.ReadConfig, StatusDialog.Finish_Close, "", null, null, null);
             }
         }
 
@@ -433,12 +431,11 @@ namespace Программатор_ГМ2
         /// Runs on the UI thread through a synchronous Invoke. Enabling the log tab also reruns
         /// tabControl1_MouseClick, even when IsVisibleLogGM keeps the tab from being selected.
         /// </summary>
-        private void SetVisibleTab(TabPage TexForChange, Form1 form, EnabledWindows state, bool bEnable)
+        private void SetVisibleTab(TabPage tabPage, Form1 form, EnabledWindows state, bool bEnable)
         {
-            if (TexForChange.InvokeRequired)
+            if (tabPage.InvokeRequired)
             {
-                OnVisibleTab method = new OnVisibleTab(this.SetVisibleTab);
-                TexForChange.Invoke(method, new object[] { TexForChange, form, state, bEnable });
+                tabPage.Invoke(new OnVisibleTab(this.SetVisibleTab), new object[] { tabPage, form, state, bEnable });
             }
             else if (state == EnabledWindows.Config)
             {
@@ -462,12 +459,11 @@ namespace Программатор_ГМ2
         /// Runs on the UI thread, re-invoking itself synchronously from other threads. nIndex 2
         /// starts one load, 10 refreshes the grids, and any other value does nothing.
         /// </summary>
-        private void AutoStartDialogOrUpdate(ToolStrip TexForChange, string moreText, Form1 form, int nIndex = 2)
+        private void AutoStartDialogOrUpdate(ToolStrip toolStrip, string moreText, Form1 form, int nIndex = 2)
         {
-            if (TexForChange.InvokeRequired)
+            if (toolStrip.InvokeRequired)
             {
-                OnToolStrip method = new OnToolStrip(this.AutoStartDialogOrUpdate);
-                TexForChange.Invoke(method, new object[] { TexForChange, moreText, form, nIndex });
+                toolStrip.Invoke(new OnToolStrip(this.AutoStartDialogOrUpdate), new object[] { toolStrip, moreText, form, nIndex });
             }
             else
             {
@@ -702,198 +698,198 @@ namespace Программатор_ГМ2
         /// </summary>
         private void toolStripButton12_Click(object sender, EventArgs e)
         {
-            int num;
+            int i;
             switch (this.Data.GetTypeForum())
             {
                 case TypeForums.BlockBPO_GM:
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
-                            this.dataGridView4.Columns[num].Visible = true;
+                            this.dataGridView4.Columns[i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView4.Columns[num].Visible = false;
+                            this.dataGridView4.Columns[i].Visible = false;
                         }
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        this.dataGridView4.Rows[0].Cells[num].Value = this.Data.GetTypeSHTextReduction(num);
+                        this.dataGridView4.Rows[0].Cells[i].Value = this.Data.GetTypeSHTextReduction(i);
                     }
                     break;
 
                 case TypeForums.Shleif_GM:
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
-                            this.dataGridView5.Rows[num].Visible = true;
+                            this.dataGridView5.Rows[i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView5.Rows[num].Visible = false;
+                            this.dataGridView5.Rows[i].Visible = false;
                         }
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
                         // Row headers are 1-based: row 0 gets "ШС1" followed by the loop type
                         // text.
-                        this.dataGridView5.Rows[num].HeaderCell.Value = "ШС" + Convert.ToString(num + 1) + " " + this.Data.GetTypeSHText(num);
+                        this.dataGridView5.Rows[i].HeaderCell.Value = "ШС" + Convert.ToString(i + 1) + " " + this.Data.GetTypeSHText(i);
                     }
                     break;
 
                 case TypeForums.ShRelay_GM:
-                    for (num = 0; num < 0x23; num++)
+                    for (i = 0; i < 0x23; i++)
                     {
-                        if (num < this.ListData[1])
+                        if (i < this.ListData[1])
                         {
-                            this.dataGridView6.Columns[num].Visible = true;
+                            this.dataGridView6.Columns[i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView6.Columns[num].Visible = false;
+                            this.dataGridView6.Columns[i].Visible = false;
                         }
-                        this.dataGridView6.Rows[0].Cells[num].Value = this.Data.GetTypeRelayTextReduction(num);
+                        this.dataGridView6.Rows[0].Cells[i].Value = this.Data.GetTypeRelayTextReduction(i);
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
                             // On dataGridView6 the loop rows start at State.usOffsetForShReleayGM,
                             // not at 0.
-                            this.dataGridView6.Rows[State.usOffsetForShReleayGM + num].Visible = true;
+                            this.dataGridView6.Rows[State.usOffsetForShReleayGM + i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView6.Rows[State.usOffsetForShReleayGM + num].Visible = false;
+                            this.dataGridView6.Rows[State.usOffsetForShReleayGM + i].Visible = false;
                         }
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        this.dataGridView6.Rows[State.usOffsetForShReleayGM + num].HeaderCell.Value = "ШС" + Convert.ToString(num + 1) + " " + this.Data.GetTypeSHText(num);
+                        this.dataGridView6.Rows[State.usOffsetForShReleayGM + i].HeaderCell.Value = "ШС" + Convert.ToString(i + 1) + " " + this.Data.GetTypeSHText(i);
                     }
                     break;
 
                 case TypeForums.ShKey_GM:
-                    for (num = 0; num < 0x24; num++)
+                    for (i = 0; i < 0x24; i++)
                     {
-                        if (num < this.ListData[4])
+                        if (i < this.ListData[4])
                         {
-                            this.dataGridView7.Columns[num].Visible = true;
+                            this.dataGridView7.Columns[i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView7.Columns[num].Visible = false;
+                            this.dataGridView7.Columns[i].Visible = false;
                         }
-                        this.dataGridView7.Rows[0].Cells[num].Value = this.Data.GetTypeKeyTextReduction(num);
+                        this.dataGridView7.Rows[0].Cells[i].Value = this.Data.GetTypeKeyTextReduction(i);
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
-                            this.dataGridView7.Rows[State.usOffsetForShKeyGM + num].Visible = true;
+                            this.dataGridView7.Rows[State.usOffsetForShKeyGM + i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView7.Rows[State.usOffsetForShKeyGM + num].Visible = false;
+                            this.dataGridView7.Rows[State.usOffsetForShKeyGM + i].Visible = false;
                         }
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        this.dataGridView7.Rows[State.usOffsetForShKeyGM + num].HeaderCell.Value = "ШС" + Convert.ToString(num + 1) + " " + this.Data.GetTypeSHText(num);
+                        this.dataGridView7.Rows[State.usOffsetForShKeyGM + i].HeaderCell.Value = "ШС" + Convert.ToString(i + 1) + " " + this.Data.GetTypeSHText(i);
                     }
                     break;
 
                 case TypeForums.KeyTM_GM:
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
-                            this.dataGridView8.Columns[num].Visible = true;
+                            this.dataGridView8.Columns[i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView8.Columns[num].Visible = false;
+                            this.dataGridView8.Columns[i].Visible = false;
                         }
                     }
                     break;
 
                 case TypeForums.DopolnitKeyTM_GM:
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
                             // On dataGridView9 the first 8 rows are not loops; loop n sits in row
                             // n + 8. This is why the click handlers ignore rows 0 to 7.
-                            this.dataGridView9.Rows[num + 8].Visible = true;
+                            this.dataGridView9.Rows[i + 8].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView9.Rows[num + 8].Visible = false;
+                            this.dataGridView9.Rows[i + 8].Visible = false;
                         }
                     }
                     // Row n of dataGridView1 (1 to 30) drives column n - 1, so row 0 of
                     // dataGridView1 is not consulted here.
-                    for (num = 1; num < 0x1f; num++)
+                    for (i = 1; i < 0x1f; i++)
                     {
-                        if (this.dataGridView1.Rows[num].Cells[0].Value.ToString() == "Порт Доступа")
+                        if (this.dataGridView1.Rows[i].Cells[0].Value.ToString() == "Порт Доступа")
                         {
-                            this.dataGridView9.Columns[num - 1].Visible = true;
+                            this.dataGridView9.Columns[i - 1].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView9.Columns[num - 1].Visible = false;
+                            this.dataGridView9.Columns[i - 1].Visible = false;
                         }
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        this.dataGridView9.Rows[num + 8].HeaderCell.Value = "ШС" + Convert.ToString(num + 1) + " " + this.Data.GetTypeSHText(num);
+                        this.dataGridView9.Rows[i + 8].HeaderCell.Value = "ШС" + Convert.ToString(i + 1) + " " + this.Data.GetTypeSHText(i);
                     }
                     break;
 
                 case TypeForums.Key_GM:
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
-                            this.dataGridView11.Rows[num].Visible = true;
+                            this.dataGridView11.Rows[i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView11.Rows[num].Visible = false;
+                            this.dataGridView11.Rows[i].Visible = false;
                         }
                     }
                     // Unlike the access-port case, rows 0 to 30 of dataGridView1 map one-to-one
                     // onto columns 0 to 30.
-                    for (num = 0; num < 0x1f; num++)
+                    for (i = 0; i < 0x1f; i++)
                     {
-                        if (this.dataGridView1.Rows[num].Cells[0].Value.ToString() == "Блок клавиатуры")
+                        if (this.dataGridView1.Rows[i].Cells[0].Value.ToString() == "Блок клавиатуры")
                         {
-                            this.dataGridView11.Columns[num].Visible = true;
+                            this.dataGridView11.Columns[i].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView11.Columns[num].Visible = false;
+                            this.dataGridView11.Columns[i].Visible = false;
                         }
                     }
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        this.dataGridView11.Rows[num].HeaderCell.Value = "ШС" + Convert.ToString(num + 1) + " " + this.Data.GetTypeSHText(num);
+                        this.dataGridView11.Rows[i].HeaderCell.Value = "ШС" + Convert.ToString(i + 1) + " " + this.Data.GetTypeSHText(i);
                     }
                     break;
 
                 case TypeForums.ShGSM_GM:
-                    for (num = 0; num < 30; num++)
+                    for (i = 0; i < 30; i++)
                     {
-                        if (num < this.ListData[0])
+                        if (i < this.ListData[0])
                         {
                             // Row 0 of dataGridView14 is left untouched; loop n sits in row n + 1.
-                            this.dataGridView14.Rows[num + 1].Visible = true;
+                            this.dataGridView14.Rows[i + 1].Visible = true;
                         }
                         else
                         {
-                            this.dataGridView14.Rows[num + 1].Visible = false;
+                            this.dataGridView14.Rows[i + 1].Visible = false;
                         }
                     }
                     break;

@@ -17,9 +17,9 @@ namespace Программатор_ГМ2 {
 
         private delegate void InvokeDelegate();
 
-        private delegate void OnToolStrip(ToolStrip TexForChange, string moreText, Form1 form, int nIndex);
+        private delegate void OnToolStrip(ToolStrip toolStrip, string moreText, Form1 form, int nIndex);
 
-        private delegate void OnVisibleTab(TabPage TexForChange, Form1 form, EnabledWindows state, bool bEnable);
+        private delegate void OnVisibleTab(TabPage tabPage, Form1 form, EnabledWindows state, bool bEnable);
 
         private void информацияОБлокахToolStripMenuItem_Click(object sender, EventArgs e) {
             // Without an open port, the dialog is shown only in simulation mode.
