@@ -544,7 +544,7 @@ namespace Программатор_ГМ2
 
         /// <summary>
         /// Rechecks the grid after a click on a loop row. It undoes that click when
-        /// ConvertMassive[1] exceeds 1, or when [2] or [3] is above 0.
+        /// m_aCountTypeSH[1] exceeds 1, or when [2] or [3] is above 0.
         /// </summary>
         private void dataGridView9_CellMouseUp(object sender, DataGridViewCellMouseEventArgs e)
         {
@@ -557,13 +557,13 @@ namespace Программатор_ГМ2
                     if (e.RowIndex > 7)
                     {
                         this.EndEditDataGride();
-                        this.ConvertMassive = this.GetChekCountTyp(this.dataGridView9, 8);
-                        if (this.ConvertMassive[1] > 1)
+                        this.m_aCountTypeSH = this.GetChekCountTyp(this.dataGridView9, 8);
+                        if (this.m_aCountTypeSH[1] > 1)
                         {
                             MessageBox.Show("Можно назначить только один охранный шлейф");
                             this.dataGridView9.Rows[this.m_RowIndex].Cells[this.m_ColumnIndex].Value = false;
                         }
-                        else if ((this.ConvertMassive[2] > 0) || (this.ConvertMassive[3] > 0))
+                        else if ((this.m_aCountTypeSH[2] > 0) || (this.m_aCountTypeSH[3] > 0))
                         {
                             MessageBox.Show("Данный тип шлефа не назначается");
                             this.dataGridView9.Rows[this.m_RowIndex].Cells[this.m_ColumnIndex].Value = false;

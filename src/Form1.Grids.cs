@@ -109,12 +109,12 @@ namespace Программатор_ГМ2 {
             // SplitContainer does not expose resizeCalled, so it is read by reflection. Mono's
             // SplitContainer has no such field: GetField returns null, and the move is stored as
             // the user's (its Panel1 is fixed, so resizing the form does not move the splitter).
-            object viewnewname = sp.GetType().GetField("resizeCalled", System.Reflection.BindingFlags.Instance
+            object resizeCalled = sp.GetType().GetField("resizeCalled", System.Reflection.BindingFlags.Instance
               | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public
               | System.Reflection.BindingFlags.NonPublic)?.GetValue(sp);
             // When resizeCalled is false, the new position is stored. When it is true, the stored
             // position is put back unless the user is resizing the form.
-            if (!Convert.ToBoolean(viewnewname)) {
+            if (!Convert.ToBoolean(resizeCalled)) {
                 m_nSplitPixel = e.SplitX;
             } else {
                 // m_bResizeUser is true only between ResizeBegin and ResizeEnd.
@@ -153,11 +153,11 @@ namespace Программатор_ГМ2 {
         private void DeleteItemsModulAutoCall() {
             // The tree must hold 11 nodes (12 for KUSTAR_11) before anything is reset and the last
             // two nodes are removed.
-            int nIndex = 11;
+            int nMinNodeCount = 11;
             if (m_eManualTypeDeviceGM == TypeDeviceGM.KUSTAR_11) {
-                nIndex++;
+                nMinNodeCount++;
             }
-            if (treeView1.Nodes.Count < nIndex) {
+            if (treeView1.Nodes.Count < nMinNodeCount) {
                 return;
             }
 
@@ -188,8 +188,7 @@ namespace Программатор_ГМ2 {
             // moves off the removed nodes.
             treeView1.Nodes.RemoveAt(treeView1.Nodes.Count - 1);
             treeView1.Nodes.RemoveAt(treeView1.Nodes.Count - 1);
-            TreeNode str = treeView1.TopNode;
-            treeView1.SelectedNode = str;
+            treeView1.SelectedNode = treeView1.TopNode;
             treeView1.Select();
         }
 
@@ -370,9 +369,8 @@ namespace Программатор_ГМ2 {
             tb.KeyPress -= tbRModulGsm_KeyPress;
             tb.KeyPress += tbRModulGsm_KeyPress;
             if (m_eManualTypeDeviceGM == TypeDeviceGM.KUSTAR_11) {
-                TextBox tbs = (TextBox)e.Control;
-                tbs.KeyUp -= tbupGSMExt_KeyUp;
-                tbs.KeyUp += tbupGSMExt_KeyUp;
+                tb.KeyUp -= tbupGSMExt_KeyUp;
+                tb.KeyUp += tbupGSMExt_KeyUp;
             }
         }
 
@@ -433,14 +431,14 @@ namespace Программатор_ГМ2 {
         /// </summary>
         private void CheckAllowGSM() {
             for (int i = 0; i < 8; i++) {
-                bool bFindDeviceRele = false;
+                bool bAllow = false;
                 for (int ri = 0; ri < 30; ri++) {
                     if ((bool)dataGridView12.Rows[41 + State.m_nOffsetCountSettingGSMV3 + ri + 1].Cells[i].Value) {
-                        bFindDeviceRele = true;
+                        bAllow = true;
                         break;
                     }
                 }
-                State.bAllowManagementThroughGSM[i] = bFindDeviceRele;
+                State.bAllowManagementThroughGSM[i] = bAllow;
             }
         }
 
@@ -480,28 +478,28 @@ namespace Программатор_ГМ2 {
                 uiArrayWantSend[9] = 0;
                 uiArrayWantSend[17] = 0;
                 // Byte 10 is 32 when row 11 of the key's column is checked, and 0 otherwise.
-                uiArrayWantSend[10] = (byte)((bool)ListDataGrid[5].Rows[11].Cells[State.nNumberSh - 42].Value ? 32 : 0);
+                uiArrayWantSend[10] = (byte)((bool)ListDataGrid[5].Rows[CData.RowFlagKey].Cells[State.nNumberSh - 42].Value ? 32 : 0);
                 // count is shared by reference across the four CheckGroup calls below, so
                 // reordering them can change what each one returns.
                 int count = 0;
                 strSum = Data.CheckGroup(ListDataGrid[5],
                     1, ref count, 42,
-                    (int)State.usOffsetForShKeyGM, 0);
+                    State.usOffsetForShKeyGM, 0);
                 // CheckGroup returns a string of binary digits. Convert.ToInt32(s, 2) parses it,
                 // and the byte cast keeps the low 8 bits. Example: "00000101" gives 5. Any
                 // character other than 0 or 1 throws.
                 uiArrayWantSend[11] = (byte)Convert.ToInt32(strSum, 2);
                 strSum = Data.CheckGroup(ListDataGrid[5],
                     2, ref count, 42,
-                    (int)State.usOffsetForShKeyGM, 0);
+                    State.usOffsetForShKeyGM, 0);
                 uiArrayWantSend[12] = (byte)Convert.ToInt32(strSum, 2);
                 strSum = Data.CheckGroup(ListDataGrid[5],
                     3, ref count, 42,
-                    (int)State.usOffsetForShKeyGM, 0);
+                    State.usOffsetForShKeyGM, 0);
                 uiArrayWantSend[13] = (byte)Convert.ToInt32(strSum, 2);
                 strSum = Data.CheckGroup(ListDataGrid[5],
                     4, ref count, 42,
-                    (int)State.usOffsetForShKeyGM, 0);
+                    State.usOffsetForShKeyGM, 0);
                 uiArrayWantSend[14] = (byte)Convert.ToInt32(strSum, 2);
                 // Relay addresses are stored in pairs: key k uses m_aAdressDeviceRelay[2k] and [2k
                 // + 1], so the array needs 2 × ListData[4] entries. Byte 17 is the key's record
@@ -686,7 +684,6 @@ namespace Программатор_ГМ2 {
             }
 
             int nCountAllKeyForDevice = 0, nOffsetKeyBack = 0;
-            new DescriptionTypDevice();
             for (int i = 0; i < 32; i++) {
                 TypeDeviceInputLineGMV2 eTypeDeviceInputLine;
                 // Slot 0 reads its input line type from index 32; slots 1–31 use their own index.
@@ -778,8 +775,7 @@ namespace Программатор_ГМ2 {
                 }
             }
 
-            int nCountAllKeyForDevice = 0, nOffsetKeyBack = 0;
-            new DescriptionTypDevice();
+            int nCountAllRelayForDevice = 0, nOffsetRelayBack = 0;
             for (int i = 0; i < 32; i++) {
                 TypeDeviceInputLineGMV2 eTypeDeviceInputLine;
                 if (i == 0) {
@@ -792,18 +788,18 @@ namespace Программатор_ГМ2 {
                 // UpdateCountRelay. Otherwise the titled columns and the visible columns no longer
                 // line up.
                 if (eTypeDeviceInputLine == TypeDeviceInputLineGMV2.LINE_10) {
-                    nCountAllKeyForDevice += 3;
+                    nCountAllRelayForDevice += 3;
                 } else if (eTypeDeviceInputLine == TypeDeviceInputLineGMV2.LINE_8) {
-                    nCountAllKeyForDevice += 7;
+                    nCountAllRelayForDevice += 7;
                 } else if (eTypeDeviceInputLine == TypeDeviceInputLineGMV2.LINE_12) {
-                    nCountAllKeyForDevice += 11;
+                    nCountAllRelayForDevice += 11;
                 } else if (eTypeDeviceInputLine == TypeDeviceInputLineGMV2.LINE_20) {
-                    nCountAllKeyForDevice += 19;
+                    nCountAllRelayForDevice += 19;
                 } else if (eTypeDeviceInputLine == TypeDeviceInputLineGMV2.LINE_6) {
-                    nCountAllKeyForDevice += 8;
+                    nCountAllRelayForDevice += 8;
                 }
 
-                for (int shj = nOffsetKeyBack; shj < nCountAllKeyForDevice; shj++) {
+                for (int shj = nOffsetRelayBack; shj < nCountAllRelayForDevice; shj++) {
                     if (shj < 35) {
                         if (i == 0) {
                             dataGridView6.Columns[shj].HeaderCell.Value = "Реле " + (shj + 1).ToString();
@@ -815,23 +811,23 @@ namespace Программатор_ГМ2 {
                         break;
                     }
                 }
-                nOffsetKeyBack = nCountAllKeyForDevice;
+                nOffsetRelayBack = nCountAllRelayForDevice;
             }
 
             CInfoAboutRelay InfoRele;
             int nOffsetRele = 0;
-            nCountAllKeyForDevice = 0;
+            nCountAllRelayForDevice = 0;
             for (int i = 0; i < 32; i++) {
                 InfoRele = Data.GetTypeRelayForDevice(i);
-                nCountAllKeyForDevice += InfoRele.Count();
+                nCountAllRelayForDevice += InfoRele.Count();
 
-                for (int j = 0, shj = nOffsetRele; shj < nCountAllKeyForDevice; shj++, j++) {
+                for (int j = 0, shj = nOffsetRele; shj < nCountAllRelayForDevice; shj++, j++) {
                     ParameterRelay param = InfoRele.Get(j);
                     if (shj < 35) {
                         Data.SetTypeRelay(shj, param.Relay);
                         // Rows 8, 9 and 10 hold the level flag, the delay and the value of each
                         // relay.
-                        dataGridView6.Rows[8].Cells[shj].Value = param.bUpLevel;
+                        dataGridView6.Rows[CData.RowLevelRelay].Cells[shj].Value = param.bUpLevel;
                         dataGridView6.Rows[9].Cells[shj].Value = param.uDelay;
                         dataGridView6.Rows[10].Cells[shj].Value = param.uValue;
                         for (int ri = 0; ri < 30; ri++) {
@@ -845,7 +841,7 @@ namespace Программатор_ГМ2 {
                         break;
                     }
                 }
-                nOffsetRele = nCountAllKeyForDevice;
+                nOffsetRele = nCountAllRelayForDevice;
             }
             Data.UpdateStateRelay(dataGridView6, this.m_eManualTypeDeviceGM);
             for (int i = 0; i < 35; i++) {

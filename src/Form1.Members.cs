@@ -25,7 +25,7 @@ namespace Программатор_ГМ2
 
         int m_RowIndex = -1, m_ColumnIndex = -1;
         bool m_bUpdateAccess, m_bNextFrame, m_bStop, m_bResizeUser;
-        int[] ConvertMassiveDevice, ConvertMassive;
+        int[] m_aCountDevice, m_aCountTypeSH;
         int m_CountMainRelay;
         Thread ThSaveConfig, ThReadConfig, ThDlgFrage, Proces, ThTransmission;
         string m_strVersion = "2.0", m_strSaveName;

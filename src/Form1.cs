@@ -18,10 +18,10 @@ namespace Программатор_ГМ2
 				// Counts are taken before the row is reset, with the line being edited counted as
 				// the type just chosen in its combo, so the limit checks below compare against
 				// totals that already include this choice.
-				ConvertMassiveDevice = GetChekCountDevice(isCounInputLine: true);
-				int countKeyBlocks = ConvertMassiveDevice[0];
-				int countKeyboards = ConvertMassiveDevice[2];
-				int countAccessPorts = ConvertMassiveDevice[3];
+				m_aCountDevice = GetChekCountDevice(isCounInputLine: true);
+				int countKeyBlocks = m_aCountDevice[0];
+				int countKeyboards = m_aCountDevice[2];
+				int countAccessPorts = m_aCountDevice[3];
 				// The handler does nothing unless an edit has armed this flag, and clears it at
 				// the end, so one edit is applied once.
 				if (!m_bUpdateAccess)
@@ -104,13 +104,13 @@ namespace Программатор_ГМ2
 				{
 					if (!Data.IsCheckGSMDevice(m_eManualTypeDeviceGM))
 					{
-						// GMV3 gets one more auto-call item than other models, 11 instead of 10.
-						int countItems = 10;
+						// Tree image 10 is used for the auto-call nodes, 11 for GMV3.
+						int nImageIndex = 10;
 						if (m_eManualTypeDeviceGM == TypeDeviceGM.GMV3)
 						{
-							countItems++;
+							nImageIndex++;
 						}
-						Control.AddItemsModulAutoCall(treeView1, countItems);
+						Control.AddItemsModulAutoCall(treeView1, nImageIndex);
 						Data.SetTypeDeviceInputLine(m_RowIndex, TypeDeviceInputLineGMV2.GM);
 						dataGridView1.Rows[m_RowIndex].Cells[m_ColumnIndex].Value = "Блок Автодозвона";
 					}
@@ -148,10 +148,10 @@ namespace Программатор_ГМ2
 				}
 				// Counts are taken again after the line's type changed, so the stored totals below
 				// match the new assignment rather than the one used for the limit checks.
-				ConvertMassiveDevice = GetChekCountDevice(isCounInputLine: false);
-				countKeyBlocks = ConvertMassiveDevice[0];
-				countKeyboards = ConvertMassiveDevice[2];
-				countAccessPorts = ConvertMassiveDevice[3];
+				m_aCountDevice = GetChekCountDevice(isCounInputLine: false);
+				countKeyBlocks = m_aCountDevice[0];
+				countKeyboards = m_aCountDevice[2];
+				countAccessPorts = m_aCountDevice[3];
 				// Each key block adds 8 to a base of 4, so two key blocks give 4 + 2 * 8 = 20.
 				ListData[4] = 4 + countKeyBlocks * 8;
 				ListData[5] = countKeyboards;
@@ -161,8 +161,7 @@ namespace Программатор_ГМ2
 				// Rounds to the nearest whole number of 8-relay blocks: 35 - 27 = 8 free gives 8/8
 				// + 0.5 = 1.5, so 1 block; 3 free gives 0.875, so 0 blocks; 12 free gives 2.0, so
 				// 2 blocks.
-				double relayBlocks = (double)freeRelays / 8.0 + 0.5;
-				int countRelayBlocks = (int)relayBlocks;
+				int countRelayBlocks = (int)(freeRelays / 8.0 + 0.5);
 				// The relay block is handled after the totals are refreshed because its limit
 				// depends on ListData[1], the number of relays already in use.
 				if (comboBox.Text == "Блок Реле")
@@ -181,14 +180,13 @@ namespace Программатор_ГМ2
 					}
 					else if (countRelayBlocks == 0 && freeRelays > 0)
 					{
-						string message = "В блоке Реле будут зайдействованы первые" + freeRelays;
-						MessageBox.Show(message);
+						MessageBox.Show("В блоке Реле будут зайдействованы первые" + freeRelays);
 					}
 					else
 					{
 						dataGridView1.Rows[m_RowIndex].Cells[m_ColumnIndex].Value = "Блок Реле";
 					}
-					ConvertMassiveDevice = GetChekCountDevice(isCounInputLine: false);
+					m_aCountDevice = GetChekCountDevice(isCounInputLine: false);
 				}
 				// Relay totals are recounted for every selection, not only relay blocks, since
 				// replacing a relay block frees its relays.
@@ -271,11 +269,11 @@ namespace Программатор_ГМ2
 			}
 		}
 
-		private void SaveConfigFile(object form)
+		private void SaveConfigFile(object config)
 		{
 			try
 			{
-				CReadAndSaveConfig cReadAndSaveConfig = (CReadAndSaveConfig)form;
+				CReadAndSaveConfig cReadAndSaveConfig = (CReadAndSaveConfig)config;
 				cReadAndSaveConfig.SaveIniFileConfigDevice(ListDataGrid, m_eManualTypeDeviceGM, ref Data);
 				cReadAndSaveConfig.SaveIniFileVersion(m_strVersion);
 			}
@@ -351,8 +349,7 @@ namespace Программатор_ГМ2
 				// tree have a target.
 				if (treeView1.SelectedNode == null)
 				{
-					TreeNode topNode = treeView1.TopNode;
-					treeView1.SelectedNode = topNode;
+					treeView1.SelectedNode = treeView1.TopNode;
 					treeView1.Select();
 				}
 				toolStripButton2.Visible = true;
@@ -414,7 +411,7 @@ namespace Программатор_ГМ2
 			}
 			// The configuration is reset to defaults only after a file has been chosen, so
 			// cancelling leaves the current setup as it was.
-			if (openFileDialog.ShowDialog() != DialogResult.OK || !(openFileDialog.FileName != ""))
+			if (openFileDialog.ShowDialog() != DialogResult.OK || openFileDialog.FileName == "")
 			{
 				return;
 			}
