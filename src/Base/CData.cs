@@ -54,7 +54,7 @@ namespace Base
 
             Build(grids[0], new[] { "Тип устройства", "Адрес", "Значение" }, Names("Линия ", 31, 0), (r, c) =>
                 c == 0 ? Combo(DescriptionTypDevice.NameInputLine, DescriptionTypDevice.NameInputLine[0])
-                : (DataGridViewCell)new DataGridViewTextBoxCell { Value = c == 1 ? (object)(51 + r) : "0" });
+                : new DataGridViewTextBoxCell { Value = c == 1 ? (object)(51 + r) : "0" });
             grids[0].Columns[1].ReadOnly = true;
 
             Build(grids[1], new[] { "Модуль реле" }, Names("Линия ", 30), (r, c) => Combo(DescriptionTypDevice.NameRelayModule, DescriptionTypDevice.NameRelayModule[3]));
@@ -63,7 +63,7 @@ namespace Base
             string[] rowsSH = new string[22];
             for (int r = 0; r < 22; r++)
             {
-                rowsSH[r] = r == 0 ? "Тип" : r < RowTypeSH ? DescriptionTypDevice.NameFlagSH[r - 1]
+                rowsSH[r] = r == 0 ? "Тип" : r < RowTypeSH ? DescriptionTypDevice.NameFlagSH[r - RowFlagSH]
                     : r < 19 ? DescriptionTypDevice.NameTypeSH[r - RowTypeSH]
                     : new[] { "Задержка взятия, с", "Задержка тревоги, с", "Время интегрирования, мс" }[r - 19];
             }
@@ -72,21 +72,21 @@ namespace Base
 
             Build(grids[3], Names("Раздел ", 4), zones, (r, c) => Check(false));
 
-            string[] rowsRelay = new string[11 + 30];
+            string[] rowsRelay = new string[State.usOffsetForShReleayGM + 30];
             rowsRelay[0] = "Тип";
             Array.Copy(DescriptionTypDevice.NameTypeRelay, 0, rowsRelay, RowTypeRelay, 7);
-            rowsRelay[8] = "Инверсия";
+            rowsRelay[RowLevelRelay] = "Инверсия";
             rowsRelay[9] = "Задержка, с";
             rowsRelay[10] = "Время работы, с";
-            Array.Copy(zones, 0, rowsRelay, 11, 30);
+            Array.Copy(zones, 0, rowsRelay, State.usOffsetForShReleayGM, 30);
             Build(grids[4], Names("Реле ", 35), rowsRelay, (r, c) => r == 0 ? Text(DescriptionTypDevice.NameTypeRelayReduction[0], true)
                 : r == 9 || r == 10 ? Text(0, false) : Check(r == RowTypeRelay));
 
-            string[] rowsKey = new string[12 + 30];
+            string[] rowsKey = new string[State.usOffsetForShKeyGM + 30];
             rowsKey[0] = "Тип";
             Array.Copy(DescriptionTypDevice.NameTypeKey, 0, rowsKey, RowTypeKey, 10);
             rowsKey[RowFlagKey] = "Доступ к реле";
-            Array.Copy(zones, 0, rowsKey, 12, 30);
+            Array.Copy(zones, 0, rowsKey, State.usOffsetForShKeyGM, 30);
             Build(grids[5], Names("Ключ ", 36), rowsKey, (r, c) => r == 0 ? Text(DescriptionTypDevice.NameTypeKeyReduction[0], true) : Check(r == RowTypeKey));
 
             Build(grids[6], zones, Names("Ключ ", 8), (r, c) => new PassportCell());
@@ -196,8 +196,7 @@ namespace Base
             grid.RowHeadersWidth = 190;
             foreach (string name in columns)
             {
-                DataGridViewTextBoxColumn column = new DataGridViewTextBoxColumn { HeaderText = name, Name = name, SortMode = DataGridViewColumnSortMode.NotSortable };
-                grid.Columns.Add(column);
+                grid.Columns.Add(new DataGridViewTextBoxColumn { HeaderText = name, Name = name, SortMode = DataGridViewColumnSortMode.NotSortable });
             }
             for (int r = 0; r < rows.Length; r++)
             {
@@ -205,8 +204,7 @@ namespace Base
                 row.HeaderCell.Value = rows[r];
                 for (int c = 0; c < columns.Length; c++)
                 {
-                    DataGridViewCell made = cell(r, c);
-                    row.Cells.Add(made);
+                    row.Cells.Add(cell(r, c));
                 }
                 grid.Rows.Add(row);
                 for (int c = 0; c < columns.Length; c++)
@@ -532,7 +530,7 @@ namespace Base
         /// <summary>A key of 12 hex digits as its 6 bytes, the first two digits in key[0].</summary>
         public bool KeyToInt(string strKey, ref byte[] key)
         {
-            if (string.IsNullOrEmpty(strKey) || strKey.Length != 12)
+            if (string.IsNullOrEmpty(strKey) || strKey.Length != Passport.Length)
             {
                 return false;
             }
