@@ -36,6 +36,9 @@ namespace Tests
                         s_Pump.CreateControl();
                         IntPtr handle = s_Pump.Handle;
                         ready.Set();
+                        // libgdiplus now and then fails a paint under Xvfb. Without a handler Mono
+                        // prints the exception and ends this loop, and every later Invoke waits forever.
+                        Application.ThreadException += (sender, e) => Console.WriteLine(e.Exception);
                         Application.Run();
                     }) { IsBackground = true };
                     thread.SetApartmentState(ApartmentState.STA);
